@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Prints the screen as text: the texts of the active panels, the buttons that can be clicked, the
+/// labels drawn by OnGUI and, in a game, the board with its toolbar and the key count.
+/// </summary>
+public static class ScreenPrinter
+{
+	private static readonly string[] ToolbarKeys = { "Q", "W", "E", "R", "A", "S", "D", "F" };
+	private static bool legendPrinted;
+
+	public static void Show()
+	{
+		Console.WriteLine("=== screen, frame " + EngineLoop.frameCount + " ===");
+		PrintTexts();
+		List<string> buttons = UnityEngine.Object.FindObjectsOfType<Button>()
+			.Where(button => button.interactable && button.enabled && IsShown(button.transform))
+			.Select(button => button.name).ToList();
+		Console.WriteLine("buttons: " + string.Join(" ", buttons));
+		foreach (string label in GUILayout.frameLabels)
+		{
+			Console.WriteLine("label: " + label);
+		}
+		PrintBoard();
+	}
+
+	/// <summary>
+	/// Texts grouped by panel: the first two levels under the canvas root.
+	/// </summary>
+	private static void PrintTexts()
+	{
+		var texts = new List<KeyValuePair<string, string>>();
+		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+		{
+			if (text.text.Length > 0 && IsShown(text.transform))
+			{
+				texts.Add(new KeyValuePair<string, string>(PanelOf(text.transform), text.name + ": " + text.text.Replace("\n", " / ")));
+			}
+		}
+		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+		{
+			if (!string.IsNullOrEmpty(text.text) && IsShown(text.transform) && !OnBoard(text.transform))
+			{
+				texts.Add(new KeyValuePair<string, string>(PanelOf(text.transform), text.name + ": " + text.text.Replace("\n", " / ")));
+			}
+		}
+		foreach (var panel in texts.GroupBy(text => text.Key))
+		{
+			Console.WriteLine("[" + panel.Key + "]");
+			foreach (var text in panel)
+			{
+				Console.WriteLine("  " + text.Value);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Counters and key icons of the board and the toolbar are shown by the board's lines.
+	/// </summary>
+	private static bool OnBoard(Transform transform)
+	{
+		for (Transform t = transform; t != null; t = t.parent)
+		{
+			if (t.GetComponent<BoardPiece>() || t.GetComponent<ToolbarScript>())
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Hidden by scale (ShowHideUIWithScaleAnimation) counts as not shown.
+	/// </summary>
+	private static bool IsShown(Transform transform)
+	{
+		return transform.gameObject.activeInHierarchy && transform.lossyScale.x != 0;
+	}
+
+	private static string PanelOf(Transform transform)
+	{
+		List<string> names = new List<string>();
+		for (Transform t = transform.parent; t != null; t = t.parent)
+		{
+			names.Insert(0, t.name);
+		}
+		if (names.Count > 0 && names[0] == "Canvas")
+		{
+			names.RemoveAt(0);
+		}
+		return names.Count == 0 ? transform.name : string.Join("/", names.Take(2));
+	}
+
+	private static void PrintBoard()
+	{
+		Board board = UnityEngine.Object.FindObjectOfType<Board>();
+		if (!board || board.GetCellsCountX() == 0 || board.GetCellsCountY() == 0)
+		{
+			return;
+		}
+		if (!legendPrinted)
+		{
+			Console.WriteLine("legend: left the pieces as in a level file (. empty, _ hole, # blocker, 8 6 2 4 gate up right down left,");
+			Console.WriteLine("  * mine, $ star, @ stay-aliver, A-N fixed and a-n movable detonators); right the light (+ lit, - dark)");
+			legendPrinted = true;
+		}
+		Console.WriteLine("board " + board.GetCellsCountX() + "x" + board.GetCellsCountY() + ":");
+		for (int y = 0; y < board.GetCellsCountY(); y++)
+		{
+			string pieces = "";
+			string light = "";
+			for (int x = 0; x < board.GetCellsCountX(); x++)
+			{
+				BoardPiece main = board.GetBoardPiece(Board.BOARD_LAYER_MAIN, x, y);
+				BoardPiece floor = board.GetBoardPiece(Board.BOARD_LAYER_FLOOR, x, y);
+				pieces += PieceChar(main, floor);
+				BoardPiece lightPiece = main ? main : floor;
+				light += lightPiece ? (lightPiece.IsLighten() ? '+' : '-') : ' ';
+			}
+			Console.WriteLine("  " + pieces + "   " + light);
+		}
+		ToolbarScript toolbar = board.GetToolbar();
+		string counts = "";
+		for (int type = 0; type < 8; type++)
+		{
+			counts += " " + ToolbarKeys[type] + ":" + (DetonatorType)type + "=" + toolbar.GetDetonatorsCount(type);
+		}
+		Console.WriteLine("toolbar:" + counts);
+		foreach (DetonatorScript detonator in UnityEngine.Object.FindObjectsOfType<DetonatorScript>())
+		{
+			if (detonator.IsBlinking())
+			{
+				Console.WriteLine("selected: " + detonator.GetDetonatorType()
+					+ (detonator.GetParent() is Board ? " at " + detonator.GetPosOnGridX() + " " + detonator.GetPosOnGridY() : " in the toolbar"));
+			}
+		}
+		ApplicationModel model = UnityEngine.Object.FindObjectOfType<ApplicationModel>();
+		Console.WriteLine("keys: " + model.GetPlayerProgress().GetKeysCount());
+	}
+
+	private static char PieceChar(BoardPiece main, BoardPiece floor)
+	{
+		if (!main)
+		{
+			return floor ? '.' : '_';
+		}
+		if (main is DetonatorScript detonator)
+		{
+			char letter = (char)detonator.GetCharSignatureForMovableDetonator();
+			return letter == 0 ? '?' : detonator.IsMovable() ? letter : char.ToUpperInvariant(letter);
+		}
+		if (main is GateScript gate)
+		{
+			return "?8624"[(int)gate.GetGateDirection()];
+		}
+		switch (main.GetBoardPieceType())
+		{
+			case BoardPieceType.Mine:
+				return '*';
+			case BoardPieceType.Star:
+				return '$';
+			case BoardPieceType.StayAliver:
+				return '@';
+			case BoardPieceType.Blocker:
+				return '#';
+			default:
+				return '?';
+		}
+	}
+
+	/// <summary>
+	/// The screen point of a board cell's centre, as the main camera shows it.
+	/// </summary>
+	public static Vector3 CellToScreen(int x, int y)
+	{
+		Board board = UnityEngine.Object.FindObjectOfType<Board>();
+		Vector3 screen = Camera.main.WorldToScreenPoint(board.GetPiecePosition(x, y));
+		return new Vector3(screen.x, screen.y, 0);
+	}
+}
