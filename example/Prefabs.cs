@@ -97,6 +97,8 @@ public static class Prefabs
 		board.maxCameraSize = 30;
 		board.topBorderSize = 1;
 		board.sideBorderSize = 1;
+		// The summaries open once the board has hidden itself.
+		board.hideBoardBeforeSummary = true;
 		board.lightPropagationTime = 0.1f;
 		board.delayBetweanLightningAndEffect = 0.1f;
 		board.stageTextShowingHidingTime = 0.5f;

@@ -163,7 +163,7 @@ public static class SceneUI
 		Button fullScreen = Make.Button("FullScreenButton", canvas.mainMenuPanel, null, "MENU_WINDOWED");
 		FullScreenButtonScript fullScreenScript = fullScreen.gameObject.AddComponent<FullScreenButtonScript>();
 		fullScreenScript.screenManager = screenManager;
-		fullScreenScript.localization = fullScreen.GetComponentInChildren<Localization>();
+		fullScreenScript.localization = fullScreen.GetComponentInChildren<Localization>(true);
 		fullScreen.onClick.AddListener(() => fullScreenScript.ButtonClicked());
 		fullScreen.gameObject.AddComponent<HideOnPlatformScript>().hideOn = HideOnPlatformScript.HideOn.Mobile;
 

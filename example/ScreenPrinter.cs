@@ -21,6 +21,10 @@ public static class ScreenPrinter
 			.Where(button => button.interactable && button.enabled && IsShown(button.transform))
 			.Select(button => button.name).ToList();
 		Console.WriteLine("buttons: " + string.Join(" ", buttons));
+		foreach (Slider slider in UnityEngine.Object.FindObjectsOfType<Slider>())
+		{
+			Console.WriteLine("slider " + slider.name + ": " + slider.value.ToString("0.00"));
+		}
 		foreach (string label in GUILayout.frameLabels)
 		{
 			Console.WriteLine("label: " + label);
@@ -46,6 +50,15 @@ public static class ScreenPrinter
 			if (!string.IsNullOrEmpty(text.text) && IsShown(text.transform) && !OnBoard(text.transform))
 			{
 				texts.Add(new KeyValuePair<string, string>(PanelOf(text.transform), text.name + ": " + text.text.Replace("\n", " / ")));
+			}
+		}
+		// Pictures loaded at run time (the loading scene's splashes), with their fade.
+		foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>())
+		{
+			Texture picture = image.material ? image.material.mainTexture : null;
+			if (picture && IsShown(image.transform))
+			{
+				texts.Add(new KeyValuePair<string, string>(PanelOf(image.transform), image.name + ": picture " + picture.width + "x" + picture.height + ", alpha " + image.color.a.ToString("0.00")));
 			}
 		}
 		foreach (var panel in texts.GroupBy(text => text.Key))
@@ -74,11 +87,36 @@ public static class ScreenPrinter
 	}
 
 	/// <summary>
-	/// Hidden by scale (ShowHideUIWithScaleAnimation) counts as not shown.
+	/// Hidden by scale (ShowHideUIWithScaleAnimation) counts as not shown, and so does what lies in a
+	/// game panel whose Animator was told "visible" false (its hide animation has played).
 	/// </summary>
 	private static bool IsShown(Transform transform)
 	{
-		return transform.gameObject.activeInHierarchy && transform.lossyScale.x != 0;
+		if (!transform.gameObject.activeInHierarchy || transform.lossyScale.x == 0)
+		{
+			return false;
+		}
+		for (Transform t = transform; t != null; t = t.parent)
+		{
+			Animator panel = t.GetComponent<Animator>();
+			if (panel && InGameCanvas(t.parent) && !panel.GetBool("visible"))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	private static bool InGameCanvas(Transform transform)
+	{
+		for (Transform t = transform; t != null; t = t.parent)
+		{
+			if (t.GetComponent<GameCanvas>())
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	private static string PanelOf(Transform transform)
@@ -108,7 +146,8 @@ public static class ScreenPrinter
 			Console.WriteLine("  * mine, $ star, @ stay-aliver, A-N fixed and a-n movable detonators); right the light (+ lit, - dark)");
 			legendPrinted = true;
 		}
-		Console.WriteLine("board " + board.GetCellsCountX() + "x" + board.GetCellsCountY() + ":");
+		Vector3 corner = CellToScreen(0, 0);
+		Console.WriteLine("board " + board.GetCellsCountX() + "x" + board.GetCellsCountY() + " (cell 0 0 at screen " + Mathf.RoundToInt(corner.x) + "," + Mathf.RoundToInt(corner.y) + "):");
 		for (int y = 0; y < board.GetCellsCountY(); y++)
 		{
 			string pieces = "";
@@ -128,6 +167,12 @@ public static class ScreenPrinter
 		for (int type = 0; type < 8; type++)
 		{
 			counts += " " + ToolbarKeys[type] + ":" + (DetonatorType)type + "=" + toolbar.GetDetonatorsCount(type);
+			if (toolbar.GetDetonatorsCount(type) > 0)
+			{
+				// The screen point of the stack, for drag.
+				Vector3 slot = Camera.main.WorldToScreenPoint(toolbar.GetSlotPosition((DetonatorType)type));
+				counts += "@" + Mathf.RoundToInt(slot.x) + "," + Mathf.RoundToInt(slot.y);
+			}
 		}
 		Console.WriteLine("toolbar:" + counts);
 		foreach (DetonatorScript detonator in UnityEngine.Object.FindObjectsOfType<DetonatorScript>())

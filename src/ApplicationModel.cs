@@ -1463,7 +1463,7 @@ public class ApplicationModel : MonoBehaviour
     {
         if (Camera.main)
         {
-            Camera loadingCamera = loadingScreen.GetComponentInChildren<Camera>();
+            Camera loadingCamera = loadingScreen.GetComponentInChildren<Camera>(true);
             loadingCamera.transform.position = Camera.main.transform.position;
             loadingCamera.orthographicSize = Camera.main.orthographicSize;
             SpellKeeperBloom cameraBloom = loadingCamera.GetComponent<SpellKeeperBloom>();

@@ -24,6 +24,16 @@ public class EmptyFieldScript : BoardPiece
 	}
 
 	/// <summary>
+	/// A click on the floor places the selected detonator here, or moves the selected one here.
+	/// </summary>
+	void OnMouseDown()
+	{
+		Board board = parent as Board;
+		board.EmptyFieldClicked(this, null);
+		board.UpdateLights(false, false);
+	}
+
+	/// <summary>
 	/// Starts the glow only after the delay has run out, and tells the board once per lit period.
 	/// </summary>
 	public override void UpdateAnimationState()

@@ -146,6 +146,7 @@ public class MenuCanvas:MonoBehaviour
 	{
 		startScreen = StartScreen.MainMenu;
 		ShowPanel(null);
+		keyCounter.Hide();
 		FindObjectOfType<MenuCamera>().StartFadeOutAnimation(new MenuCamera.AnimationFinishedDelegate(MenuFadedOut));
 		applicationModel.CloseMenu(intro, !intro, true);
 	}
