@@ -1,5 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// A wall that stops light. The pieces that only glow when lit (floor, gate, mine, star,
+/// stay-aliver) share its glow.
+/// </summary>
 public class BlockerScript : BoardPiece
 {
 	private bool isLightenAnimation = false;

@@ -3,9 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The floor under a cell. A starting field gives light by itself, so the piece on it is lit.
 /// </summary>
-public class EmptyFieldScript : BoardPiece
+public class EmptyFieldScript : BlockerScript
 {
-	private bool isLightenAnimation = false;
 	private bool isStartingField = false;
 
 	public override BoardPieceType GetBoardPieceType ()
@@ -31,27 +30,5 @@ public class EmptyFieldScript : BoardPiece
 		Board board = parent as Board;
 		board.EmptyFieldClicked(this, null);
 		board.UpdateLights(false, false);
-	}
-
-	/// <summary>
-	/// Starts the glow only after the delay has run out, and tells the board once per lit period.
-	/// </summary>
-	public override void UpdateAnimationState()
-	{
-		if(lighten == true && lightenAnimationDelayTimeLeft <= 0 && isLightenAnimation == false)
-		{
-			Animator animator = GetComponent<Animator>();
-			animator.SetBool("lighten", true);
-			(parent as Board).OnFieldLightenUp(posX, posY);
-
-			isLightenAnimation = lighten;
-		}
-		if(lighten == false && isLightenAnimation == true)
-		{
-			Animator animator = GetComponent<Animator>();
-			animator.SetBool("lighten", false);
-
-			isLightenAnimation = lighten;
-		}
 	}
 }

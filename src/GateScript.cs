@@ -4,9 +4,8 @@ using UnityEngine;
 /// A gate lets through only an arrow beam going its way. The prefab is drawn pointing up and is
 /// turned about z to show its direction.
 /// </summary>
-public class GateScript : BoardPiece
+public class GateScript : BlockerScript
 {
-	private bool isLightenAnimation = false;
 	private Directions gateDirection = Directions.Up;
 	/// <summary>
 	/// The z turn applied so far, so that a later SetDirection turns from it and not on top of it.
@@ -51,27 +50,5 @@ public class GateScript : BoardPiece
 		}
 		transform.Rotate(new Vector3(0, 0, newAngle - angle));
 		angle = newAngle;
-	}
-
-	/// <summary>
-	/// Starts the glow only after the delay has run out, and tells the board once per lit period.
-	/// </summary>
-	public override void UpdateAnimationState()
-	{
-		if(lighten == true && lightenAnimationDelayTimeLeft <= 0 && isLightenAnimation == false)
-		{
-			Animator animator = GetComponent<Animator>();
-			animator.SetBool("lighten", true);
-			(parent as Board).OnFieldLightenUp(posX, posY);
-
-			isLightenAnimation = lighten;
-		}
-		if(lighten == false && isLightenAnimation == true)
-		{
-			Animator animator = GetComponent<Animator>();
-			animator.SetBool("lighten", false);
-
-			isLightenAnimation = lighten;
-		}
 	}
 }

@@ -3,34 +3,10 @@ using UnityEngine;
 /// <summary>
 /// The star: lighting it too wins the level with its key.
 /// </summary>
-public class StarScript : BoardPiece
+public class StarScript : BlockerScript
 {
-	private bool isLightenAnimation = false;
-
 	public override BoardPieceType GetBoardPieceType ()
 	{
 		return BoardPieceType.Star;
-	}
-
-	/// <summary>
-	/// Starts the glow only after the delay has run out, and tells the board once per lit period.
-	/// </summary>
-	public override void UpdateAnimationState()
-	{
-		if(lighten == true && lightenAnimationDelayTimeLeft <= 0 && isLightenAnimation == false)
-		{
-			Animator animator = GetComponent<Animator>();
-			animator.SetBool("lighten", true);
-			(parent as Board).OnFieldLightenUp(posX, posY);
-
-			isLightenAnimation = lighten;
-		}
-		if(lighten == false && isLightenAnimation == true)
-		{
-			Animator animator = GetComponent<Animator>();
-			animator.SetBool("lighten", false);
-
-			isLightenAnimation = lighten;
-		}
 	}
 }
