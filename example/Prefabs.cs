@@ -287,14 +287,20 @@ public static class Prefabs
 	// -----------------------------------------------------------------------------------------
 
 	/// <summary>
-	/// A cutscene: its script, the fading camera, the first shot's perspective camera, a text shown
-	/// over it and its canvas with the skip button.
+	/// A cutscene: its script and clip, the fading camera, the first shot's perspective camera, a
+	/// text shown over it and its canvas with the skip button.
 	/// </summary>
 	private static GameObject IntroOrOutro(string name, string textKey)
 	{
 		GameObject root = Make.Obj(name);
 		IntroOrOutroScript script = root.AddComponent<IntroOrOutroScript>();
 		script.sounds = new List<AudioClip> { Make.Clip(name + "Sound") };
+		// The clip's animation events: a sound, the voice of the text, the music fade, the end.
+		CutsceneClip clip = root.AddComponent<CutsceneClip>();
+		clip.Add(0.5f, "PlaySound", "0");
+		clip.Add(1f, "PlayVoice", textKey);
+		clip.Add(4f, "MusicFade");
+		clip.Add(5.5f, "IntroFinished", "0");
 
 		Make.Camera(name + "Camera", root, new Vector3(0, 0, -10), 5).gameObject.AddComponent<IntroOutroCamera>().cameraFadeAnimationTime = 1f;
 		Camera firstCamera = Make.Add<Camera>(name + "FirstCamera", root);

@@ -34,7 +34,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Runs one command: frames N, click X Y, cell X Y, drag X1 Y1 X2 Y2, key K, button NAME,
+	/// Runs one command: frames N, click X Y [right], cell X Y, drag X1 Y1 X2 Y2, key K, button NAME,
 	/// slider NAME V, show, lowmemory.
 	/// </summary>
 	public static void Run(string[] words)
@@ -45,7 +45,7 @@ public static class Program
 				Frames(Int(words[1]));
 				break;
 			case "click":
-				Click(new Vector3(Float(words[1]), Float(words[2]), 0));
+				Click(new Vector3(Float(words[1]), Float(words[2]), 0), words.Length > 3 && words[3] == "right" ? 1 : 0);
 				break;
 			case "cell":
 				Click(ScreenPrinter.CellToScreen(Int(words[1]), Int(words[2])));
@@ -90,11 +90,21 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Presses the mouse for one frame and releases it the next, at one screen point.
+	/// Presses the mouse for one frame and releases it the next, at one screen point; button 1 is
+	/// the right button.
 	/// </summary>
-	public static void Click(Vector3 screenPosition)
+	public static void Click(Vector3 screenPosition, int button = 0)
 	{
-		Drag(screenPosition, screenPosition);
+		if (button == 0)
+		{
+			Drag(screenPosition, screenPosition);
+			return;
+		}
+		Input.SetMousePosition(screenPosition);
+		Input.SetMouseButton(button, true);
+		Frames(1);
+		Input.SetMouseButton(button, false);
+		Frames(1);
 	}
 
 	public static void Drag(Vector3 from, Vector3 to)

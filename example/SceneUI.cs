@@ -171,6 +171,7 @@ public static class SceneUI
 		Make.Text("StagesTitle", canvas.stagesPanel, "MENU_CHOOSE_AREA");
 		canvas.stageProgressTexts = new List<Text>();
 		canvas.stageLockedObjects = new List<GameObject>();
+		canvas.stageUnlockAnimations = new List<Animator>();
 		for (int stage = 1; stage <= Scenes.StagesCount; stage++)
 		{
 			int stageNumber = stage;
@@ -179,6 +180,7 @@ public static class SceneUI
 			GameObject locked = Make.Obj("Stage" + stage + "Locked", stageButton.gameObject);
 			Make.Text("Stage" + stage + "LockedText", locked, "MENU_LOCKED");
 			canvas.stageLockedObjects.Add(locked);
+			canvas.stageUnlockAnimations.Add(Make.Add<Animator>("Stage" + stage + "Unlocked", stageButton.gameObject));
 		}
 		Make.Button("StagesBackButton", canvas.stagesPanel, () => canvas.StagesBackClicked(), "MENU_BACK");
 
@@ -240,7 +242,30 @@ public static class SceneUI
 
 		canvas.audioPanel = AudioPanel(root, () => canvas.AudioBackClicked());
 		canvas.audioPanel.SetActive(false);
+
+		// Debug buttons, on every menu screen. UnlockAllButtonClicked leaves the refresh to the
+		// button's other listeners.
+		GameObject debug = Make.Obj("DebugButtons", root);
+		DebugButton("CheatUnlockAllLevelsButton", debug, "Debug: unlock all levels", () => Model().CheatUnlockAllLevels());
+		DebugButton("CheatGiveKeysButton", debug, "Debug: give 50 keys", () => Model().CheatGiveKeys());
+		Button unlockAll = DebugButton("UnlockAllButton", debug, "Debug: unlock all segments", () => Model().UnlockAllButtonClicked());
+		unlockAll.onClick.AddListener(() => canvas._UpdateLevelsAndSegmentsPanelForCheats());
+		unlockAll.onClick.AddListener(() => canvas._UpdateStagesPanelForCheats());
+		DebugButton("ResetSettingsButton", debug, "Debug: reset settings", () => Model().ResetSettings());
+		DebugButton("CrashMemoryButton", debug, "Debug: fill memory", () => Model().CrashMemoryClicked());
 		return canvas;
+	}
+
+	private static ApplicationModel Model()
+	{
+		return Object.FindObjectOfType<ApplicationModel>();
+	}
+
+	private static Button DebugButton(string name, GameObject parent, string label, UnityEngine.Events.UnityAction onClick)
+	{
+		Button button = Make.Button(name, parent, onClick);
+		Make.Text(name + "Label", button.gameObject, null, label);
+		return button;
 	}
 
 	/// <summary>

@@ -18,6 +18,8 @@ public static class Scenes
 
 	public static void Register()
 	{
+		// The player starts full screen, as FullScreenButtonScript expects.
+		Screen.SetResolution(1280, 720, true);
 		Prefabs.Register();
 		SceneManager.RegisterScene(0, BuildLoadingScene);
 		SceneManager.RegisterScene(1, BuildMainScene);

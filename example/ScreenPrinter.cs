@@ -15,7 +15,7 @@ public static class ScreenPrinter
 
 	public static void Show()
 	{
-		Console.WriteLine("=== screen, frame " + EngineLoop.frameCount + " ===");
+		Console.WriteLine("=== screen, frame " + EngineLoop.frameCount + ", " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : " window") + " ===");
 		PrintTexts();
 		List<string> buttons = UnityEngine.Object.FindObjectsOfType<Button>()
 			.Where(button => button.interactable && button.enabled && IsShown(button.transform))
@@ -28,6 +28,14 @@ public static class ScreenPrinter
 		foreach (string label in GUILayout.frameLabels)
 		{
 			Console.WriteLine("label: " + label);
+		}
+		// Unlock animations started since the last look (a segment's in a game, a stage's in the menu).
+		foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>())
+		{
+			if (animator.GetTrigger("show"))
+			{
+				Console.WriteLine("animation: " + animator.name);
+			}
 		}
 		PrintBoard();
 	}
@@ -59,6 +67,11 @@ public static class ScreenPrinter
 			if (picture && IsShown(image.transform))
 			{
 				texts.Add(new KeyValuePair<string, string>(PanelOf(image.transform), image.name + ": picture " + picture.width + "x" + picture.height + ", alpha " + image.color.a.ToString("0.00")));
+			}
+			// Sprites set at run time (an achievement's on or off picture), by name.
+			if (image.sprite && IsShown(image.transform))
+			{
+				texts.Add(new KeyValuePair<string, string>(PanelOf(image.transform), image.name + ": picture " + image.sprite.name));
 			}
 		}
 		foreach (var panel in texts.GroupBy(text => text.Key))
@@ -148,6 +161,7 @@ public static class ScreenPrinter
 		}
 		Vector3 corner = CellToScreen(0, 0);
 		Console.WriteLine("board " + board.GetCellsCountX() + "x" + board.GetCellsCountY() + " (cell 0 0 at screen " + Mathf.RoundToInt(corner.x) + "," + Mathf.RoundToInt(corner.y) + "):");
+		int waiting = 0;
 		for (int y = 0; y < board.GetCellsCountY(); y++)
 		{
 			string pieces = "";
@@ -159,8 +173,14 @@ public static class ScreenPrinter
 				pieces += PieceChar(main, floor);
 				BoardPiece lightPiece = main ? main : floor;
 				light += lightPiece ? (lightPiece.IsLighten() ? '+' : '-') : ' ';
+				waiting += (main && main.IsAnimationWaiting()) || (floor && floor.IsAnimationWaiting()) ? 1 : 0;
 			}
 			Console.WriteLine("  " + pieces + "   " + light);
+		}
+		if (waiting > 0)
+		{
+			// The staggered light animation: cells whose glow is still to come.
+			Console.WriteLine("light spreading: " + waiting + " cells still to glow");
 		}
 		ToolbarScript toolbar = board.GetToolbar();
 		string counts = "";
@@ -182,9 +202,64 @@ public static class ScreenPrinter
 				Console.WriteLine("selected: " + detonator.GetDetonatorType()
 					+ (detonator.GetParent() is Board ? " at " + detonator.GetPosOnGridX() + " " + detonator.GetPosOnGridY() : " in the toolbar"));
 			}
+			else if (detonator.GetParent() is Board && detonator.GetPosOnGridX() < 0)
+			{
+				// The hint: a board detonator outside the grid, over the cell it suggests.
+				Vector3 screen = Camera.main.WorldToScreenPoint(detonator.transform.position);
+				Vector3 step = CellToScreen(1, 1) - corner;
+				Console.WriteLine("hint: " + detonator.GetDetonatorType() + " at " + Mathf.RoundToInt((screen.x - corner.x) / step.x) + " " + Mathf.RoundToInt((screen.y - corner.y) / step.y));
+			}
 		}
+		PrintTutorialCircles(board, toolbar);
 		ApplicationModel model = UnityEngine.Object.FindObjectOfType<ApplicationModel>();
 		Console.WriteLine("keys: " + model.GetPlayerProgress().GetKeysCount());
+	}
+
+	/// <summary>
+	/// While the tutorial's curtains are on: the board cells and toolbar stacks its circles light.
+	/// </summary>
+	private static void PrintTutorialCircles(Board board, ToolbarScript toolbar)
+	{
+		ScreenCircleScript circles = board.game.GetCamera().GetComponent<ScreenCircleScript>();
+		if (!circles.enabled || circles.desiredEffectFactor == 0)
+		{
+			return;
+		}
+		List<string> targets = new List<string>();
+		for (int i = 0; i < circles.circlesCount; i++)
+		{
+			Vector3 point = new Vector3(circles.circlePositions[i].x, circles.circlePositions[i].y, 0);
+			string nearest = "?";
+			float best = float.MaxValue;
+			for (int y = 0; y < board.GetCellsCountY(); y++)
+			{
+				for (int x = 0; x < board.GetCellsCountX(); x++)
+				{
+					float distance = (point - CellToScreen(x, y)).magnitude;
+					if (distance < best)
+					{
+						best = distance;
+						nearest = "cell " + x + " " + y;
+					}
+				}
+			}
+			for (int type = 0; type < 8; type++)
+			{
+				if (toolbar.GetDetonatorsCount(type) == 0)
+				{
+					continue;
+				}
+				Vector3 slot = Camera.main.WorldToScreenPoint(toolbar.GetSlotPosition((DetonatorType)type));
+				float distance = (point - new Vector3(slot.x, slot.y, 0)).magnitude;
+				if (distance < best)
+				{
+					best = distance;
+					nearest = "toolbar " + ToolbarKeys[type];
+				}
+			}
+			targets.Add(nearest);
+		}
+		Console.WriteLine("curtains on, circles: " + (targets.Count == 0 ? "none" : string.Join(", ", targets)));
 	}
 
 	private static char PieceChar(BoardPiece main, BoardPiece floor)

@@ -919,6 +919,19 @@ public class ApplicationModel : MonoBehaviour
             {
                 UnlockAchievement(Achievements.AchievementType.FINISH_X_LEVES_WITHOUT_UNDO_OR_RESTART);
             }
+
+            // The rate prompt follows the win that brings the levels completed in all stages to
+            // either threshold, unless the game was rated.
+            int allLevelsComplete = 0;
+            for (int stage = 1; stage <= stages.Count; stage++)
+            {
+                allLevelsComplete += playerProgress.GetLevelsCompleteCount(stage);
+            }
+            if (!gameRated && oldLevelsComplete < currentLevelsComplete &&
+                (allLevelsComplete == RateMeAfterLevelsCount1 || allLevelsComplete == RateMeAfterLevelsCount2))
+            {
+                rateMeToShow = true;
+            }
         }
         
         // Saves after every completion, tutorials included. A write failure only sets
@@ -1970,6 +1983,7 @@ public class ApplicationModel : MonoBehaviour
             achievements.SetAchievementNotification(achievementNotification);
             achievements.ConnectOnline();
             debugStr = "loading ratings";
+            gameRated = PlayerPrefs.GetInt("GameRated", 0) == 1;
             debugStr = "finish first loading phase";
         }
         catch (Exception exception)

@@ -35,6 +35,8 @@ public class MenuCanvas:MonoBehaviour
 	public List<Text> stageProgressTexts;
 	/// <summary>Lock object of each stage button, shown while the stage is locked, stage 1 first.</summary>
 	public List<GameObject> stageLockedObjects;
+	/// <summary>Unlock animation of each stage button, told "show" once when the stage opens, stage 1 first.</summary>
+	public List<Animator> stageUnlockAnimations;
 
 	/// <summary>Per stage, the parent (inside levelsPanel) of that stage's LevelButtonScripts, one per level.</summary>
 	public List<GameObject> stageLevelButtons;
@@ -62,6 +64,8 @@ public class MenuCanvas:MonoBehaviour
 		}
 		keyCounter = FindObjectOfType<KeyCounterScript>();
 		keyCounter.Show();
+		// A won level's panels leave the sound button off when the game closes from them.
+		applicationModel.SetSoundButtonInteractive(true);
 		menuHidden = false;
 
 		// ApplicationModel has already placed the cameras for the same screen.
@@ -225,6 +229,11 @@ public class MenuCanvas:MonoBehaviour
 	private void ShowStagesPanel()
 	{
 		UpdateStagesPanel();
+		// A stage opened by a win in the stage last played shows its unlock once.
+		if (applicationModel.IsNextStageUnlockedAnimationToShow())
+		{
+			stageUnlockAnimations[applicationModel.GetCurrentStage()].SetTrigger("show");
+		}
 		ShowPanel(stagesPanel);
 	}
 

@@ -403,6 +403,9 @@ public class ToolbarScript : MonoBehaviour, BoardPieceHolder
 		public void Init(Board gridLogic, int[] detonatorsCount)
 		{
 			board = gridLogic;
+			// A level loaded after another one finds the toolbar scaled to zero by the hiding
+			// phase, which would put every slot and piece placed below at its centre.
+			transform.localScale = Vector3.one;
 			GameCanvas canvas = FindObjectOfType<GameCanvas>();
 			Vector3 oldScreenCenter = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 
