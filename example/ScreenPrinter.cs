@@ -257,7 +257,8 @@ public static class ScreenPrinter
 					nearest = "toolbar " + ToolbarKeys[type];
 				}
 			}
-			targets.Add(nearest);
+			// A circle left on an emptied toolbar stack points at no cell.
+			targets.Add(best < (CellToScreen(1, 0).x - CellToScreen(0, 0).x) / 2 ? nearest : "screen " + Mathf.RoundToInt(point.x) + "," + Mathf.RoundToInt(point.y));
 		}
 		Console.WriteLine("curtains on, circles: " + (targets.Count == 0 ? "none" : string.Join(", ", targets)));
 	}
