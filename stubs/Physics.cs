@@ -80,7 +80,8 @@ namespace UnityEngine
 	/// Ray casts against the enabled box colliders of active objects.
 	public class Physics
 	{
-		/// Every box the ray enters within maxDistance (a box holding the origin is not hit).
+		/// Every box the ray enters within maxDistance (a box holding the origin is not hit), nearest
+		/// first: a piece dropped on the board meets the cell before the area behind the board.
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
@@ -97,6 +98,7 @@ namespace UnityEngine
 					hits.Add(new RaycastHit(box, ray.origin + ray.direction * distance, distance));
 				}
 			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
 		}
 
