@@ -149,7 +149,7 @@ public static class ScreenPrinter
 	private static void PrintBoard()
 	{
 		Board board = UnityEngine.Object.FindObjectOfType<Board>();
-		if (!board || board.GetCellsCountX() == 0 || board.GetCellsCountY() == 0)
+		if (!board || board.IsLevelDestroyed() || board.GetCellsCountX() == 0 || board.GetCellsCountY() == 0)
 		{
 			return;
 		}

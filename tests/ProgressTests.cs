@@ -14,8 +14,8 @@ public class ProgressTests
 	// Stage 1 solutions (notes/solutions.md), as typed at the host.
 	private static readonly string[] WinS1L1 = { "key Q", "cell 0 1", "key Q", "cell 1 1", "key Q", "cell 2 1", "frames 300" };
 	private static readonly string[] WinS1L2WithStar = { "key Q", "cell 2 1", "key W", "cell 1 1", "key W", "cell 3 1", "frames 400" };
-	// The board cross goes to (2,0) instead of the star: the mine is lit, the star is not.
-	private static readonly string[] WinS1L3WithoutStar = { "key Q", "cell 0 1", "cell 4 0", "cell 1 1", "cell 4 2", "cell 2 0", "frames 400" };
+	// The star goes to (1,1) and the board cross to (2,0): the mine is lit, the star is not.
+	private static readonly string[] WinS1L3WithoutStar = { "key Q", "cell 0 1", "key W", "cell 1 1", "cell 4 2", "cell 2 0", "frames 400" };
 	private static readonly string[] WinS1L4 = { "key W", "cell 1 1", "key W", "cell 4 2", "key Q", "cell 0 2", "key Q", "cell 5 1", "frames 600" };
 
 	private static ApplicationModel Model()
