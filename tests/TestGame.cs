@@ -34,7 +34,7 @@ public static class TestGame
 	}
 
 	/// <summary>
-	/// Runs host commands, one a line, as typed at the example host.
+	/// Runs host commands, one a line, as typed at the example host; no script may throw.
 	/// </summary>
 	public static void Run(params string[] commands)
 	{
@@ -42,6 +42,7 @@ public static class TestGame
 		{
 			Program.Run(command.Split(' ', StringSplitOptions.RemoveEmptyEntries));
 		}
+		Assert.Empty(EngineLoop.exceptions);
 	}
 
 	public static T Find<T>() where T : UnityEngine.Object
