@@ -10,7 +10,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class ScreenPrinter
 {
-	private static readonly string[] ToolbarKeys = { "Q", "W", "E", "R", "A", "S", "D", "F" };
 	private static bool legendPrinted;
 
 	public static void Show()
@@ -186,7 +185,7 @@ public static class ScreenPrinter
 		string counts = "";
 		for (int type = 0; type < 8; type++)
 		{
-			counts += " " + ToolbarKeys[type] + ":" + (DetonatorType)type + "=" + toolbar.GetDetonatorsCount(type);
+			counts += " " + KeyIconScript.TOOLBAR_KEYS[type] + ":" + (DetonatorType)type + "=" + toolbar.GetDetonatorsCount(type);
 			if (toolbar.GetDetonatorsCount(type) > 0)
 			{
 				// The screen point of the stack, for drag.
@@ -254,7 +253,7 @@ public static class ScreenPrinter
 				if (distance < best)
 				{
 					best = distance;
-					nearest = "toolbar " + ToolbarKeys[type];
+					nearest = "toolbar " + KeyIconScript.TOOLBAR_KEYS[type];
 				}
 			}
 			// A circle left on an emptied toolbar stack points at no cell.

@@ -29,9 +29,4 @@ public class CursorManager:MonoBehaviour
 	{
 		cursorType = CursorType.Lighten;
 	}
-
-	public CursorType GetCursorType()
-	{
-		return cursorType;
-	}
 }

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class KeyIconScript : MonoBehaviour
 {
-	private static string[] TOOLBAR_KEYS = { "Q", "W", "E", "R", "A", "S", "D", "F" };
+	public static string[] TOOLBAR_KEYS = { "Q", "W", "E", "R", "A", "S", "D", "F" };
 	private const string BACK_TO_TOOLBAR_KEY = "X";
 
 	public Color normalColor = new Color(1f, 1f, 1f, 1f);

@@ -112,12 +112,8 @@ namespace UnityEngine
 	/// How the screen is turned.
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
 		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
+		LandscapeRight = 4
 	}
 
 	/// Values of Screen.sleepTimeout.
@@ -145,8 +141,7 @@ namespace UnityEngine
 		Turkish = 37,
 		Ukrainian = 38,
 		ChineseSimplified = 40,
-		ChineseTraditional = 41,
-		Unknown = 42
+		ChineseTraditional = 41
 	}
 
 	/// The frame clock.
@@ -157,12 +152,6 @@ namespace UnityEngine
 		{
 			get { return EngineLoop.deltaTime; }
 		}
-
-		/// Seconds since the start: the sum of the frames' steps.
-		public static float time
-		{
-			get { return EngineLoop.time; }
-		}
 	}
 
 	/// Preferences kept in <persistentDataPath>/PlayerPrefs.txt, written on every change.
@@ -171,31 +160,16 @@ namespace UnityEngine
 		private static Dictionary<string, object> values;
 		private static string loadedFile;
 
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
 		public static int GetInt(string key, int defaultValue)
 		{
 			object value;
 			return Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
 		}
 
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
 		public static float GetFloat(string key, float defaultValue)
 		{
 			object value;
 			return Values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
-		}
-
-		public static string GetString(string key)
-		{
-			return GetString(key, "");
 		}
 
 		public static string GetString(string key, string defaultValue)
@@ -219,17 +193,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value)
 		{
 			Values[key] = value;
-			Save();
-		}
-
-		public static bool HasKey(string key)
-		{
-			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
 			Save();
 		}
 

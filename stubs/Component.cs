@@ -27,17 +27,6 @@ namespace UnityEngine
 			get { return attachedObject.transform; }
 		}
 
-		public string tag
-		{
-			get { return attachedObject.tag; }
-			set { attachedObject.tag = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return attachedObject.CompareTag(tag);
-		}
-
 		internal override string GetName()
 		{
 			return attachedObject is not null ? attachedObject.name : base.GetName();
@@ -73,11 +62,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return attachedObject.GetComponentInChildren<T>(includeInactive);
-		}
-
-		public T[] GetComponentsInChildren<T>()
-		{
-			return attachedObject.GetComponentsInChildren<T>();
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -190,7 +174,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parentTransform; }
-			set { SetParent(value, true); }
 		}
 
 		public Transform root
@@ -204,21 +187,6 @@ namespace UnityEngine
 				}
 				return top;
 			}
-		}
-
-		public int childCount
-		{
-			get { return children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
 		}
 
 		/// With worldPositionStays the world position, rotation and scale are kept; otherwise the local ones.

@@ -20,7 +20,6 @@ namespace UnityEngine
 		/// Exceptions thrown by messages to scripts (logged, and the frame goes on, as in Unity).
 		public static readonly List<Exception> exceptions = new List<Exception>();
 
-		internal static float time;
 		internal static bool inFrame;
 		/// Above zero while a scene builder or Instantiate builds objects: no Awake yet.
 		internal static int buildDepth;
@@ -67,7 +66,6 @@ namespace UnityEngine
 			try
 			{
 				frameCount++;
-				time += deltaTime;
 				FlushPending();
 
 				Component[] components = sceneScripts.ToArray();
@@ -127,7 +125,6 @@ namespace UnityEngine
 			buildDepth = 0;
 			flushDepth = 0;
 			frameCount = 0;
-			time = 0f;
 			deltaTime = 1f / 60f;
 			mouseDownObject = null;
 			lastMouseObject = null;

@@ -136,49 +136,6 @@ namespace UnityEngine
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 
-		/// The Euler angles in degrees (0..360), the inverse of Euler.
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				// Rotation matrix entries of R = Ry * Rx * Rz.
-				double m12 = 2.0 * (y * z - w * x);
-				double m02 = 2.0 * (x * z + w * y);
-				double m22 = 1.0 - 2.0 * (x * x + y * y);
-				double cosX = Math.Sqrt(m02 * m02 + m22 * m22);
-				double ex = Math.Atan2(-m12, cosX);
-				double ey, ez;
-				if (cosX > 1e-3)
-				{
-					double m10 = 2.0 * (x * y + w * z);
-					double m11 = 1.0 - 2.0 * (x * x + z * z);
-					ey = Math.Atan2(m02, m22);
-					ez = Math.Atan2(m10, m11);
-				}
-				else
-				{
-					// Looking straight up or down: y and z turn about the same axis; z is taken as 0.
-					double m00 = 1.0 - 2.0 * (y * y + z * z);
-					double m20 = 2.0 * (x * z - w * y);
-					ey = Math.Atan2(-m20, m00);
-					ez = 0.0;
-				}
-				return new Vector3(Degrees360(ex), Degrees360(ey), Degrees360(ez));
-			}
-			set
-			{
-				this = Euler(value);
-			}
-		}
-
-		private static float Degrees360(double radians)
-		{
-			float d = (float)(radians * 180.0 / Math.PI % 360.0);
-			if (d < 0f) d += 360f;
-			if (d >= 360f) d -= 360f;
-			return d + 0f;
-		}
-
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
 			return new Quaternion(

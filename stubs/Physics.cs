@@ -8,14 +8,12 @@ namespace UnityEngine
 	/// A shape that rays and the mouse can hit.
 	public class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
 	}
 
-	/// A box: size and centre in local space.
+	/// A box: size in local space.
 	public class BoxCollider : Collider
 	{
 		public Vector3 size { get; set; } = Vector3.one;
-		public Vector3 center { get; set; } = Vector3.zero;
 	}
 
 	/// A physics body; nothing is simulated.
@@ -51,13 +49,11 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		private Collider hitCollider;
-		private Vector3 hitPoint;
 		private float hitDistance;
 
-		internal RaycastHit(Collider collider, Vector3 point, float distance)
+		internal RaycastHit(Collider collider, float distance)
 		{
 			hitCollider = collider;
-			hitPoint = point;
 			hitDistance = distance;
 		}
 
@@ -66,18 +62,13 @@ namespace UnityEngine
 			get { return hitCollider; }
 		}
 
-		public Vector3 point
-		{
-			get { return hitPoint; }
-		}
-
 		public float distance
 		{
 			get { return hitDistance; }
 		}
 	}
 
-	/// Ray casts against the enabled box colliders of active objects.
+	/// Ray casts against the box colliders of active objects.
 	public class Physics
 	{
 		/// Every box the ray enters within maxDistance (a box holding the origin is not hit), nearest
@@ -88,21 +79,21 @@ namespace UnityEngine
 			foreach (Component component in EngineLoop.sceneComponents)
 			{
 				BoxCollider box = component as BoxCollider;
-				if (box == null || !box.enabled || !box.gameObject.activeInHierarchy)
+				if (box == null || !box.gameObject.activeInHierarchy)
 				{
 					continue;
 				}
 				float distance;
 				if (Intersect(box, ray, out distance) && distance <= maxDistance)
 				{
-					hits.Add(new RaycastHit(box, ray.origin + ray.direction * distance, distance));
+					hits.Add(new RaycastHit(box, distance));
 				}
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
 		}
 
-		/// The distance at which the ray enters the box (centre = position + scaled center, size times
+		/// The distance at which the ray enters the box (centre = position, size times
 		/// lossyScale, turned with the transform).
 		private static bool Intersect(BoxCollider box, Ray ray, out float distance)
 		{
@@ -110,7 +101,7 @@ namespace UnityEngine
 			Transform transform = box.transform;
 			Vector3 scale = transform.lossyScale;
 			Quaternion rotation = transform.rotation;
-			Vector3 center = transform.position + rotation * Vector3.Scale(box.center, scale);
+			Vector3 center = transform.position;
 			Vector3 half = Vector3.Scale(box.size, scale) * 0.5f;
 			Quaternion inverse = Quaternion.Inverse(rotation);
 			Vector3 origin = inverse * (ray.origin - center);

@@ -15,7 +15,6 @@ namespace UnityEngine
 	/// Draws a sprite.
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Vector2 size { get; set; }
 	}
@@ -54,7 +53,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// A material: a shader and the property values set on it.
+	/// A material: the property values set on it.
 	public class Material : Object
 	{
 		private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
@@ -64,13 +63,11 @@ namespace UnityEngine
 
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
-		/// A copy of the source's shader and values.
+		/// A copy of the source's values.
 		public Material(Material source)
 		{
-			shader = source.shader;
 			mainTexture = source.mainTexture;
 			floats = new Dictionary<int, float>(source.floats);
 			ints = new Dictionary<int, int>(source.ints);
@@ -78,7 +75,6 @@ namespace UnityEngine
 			vectorArrays = new Dictionary<int, Vector4[]>(source.vectorArrays);
 		}
 
-		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 
 		public void SetFloat(int nameID, float value)
@@ -106,15 +102,13 @@ namespace UnityEngine
 	public enum FilterMode
 	{
 		Point,
-		Bilinear,
-		Trilinear
+		Bilinear
 	}
 
 	/// How a texture repeats outside 0..1.
 	public enum TextureWrapMode
 	{
-		Repeat,
-		Clamp
+		Repeat
 	}
 
 	/// A texture's size and sampling settings.
@@ -229,10 +223,7 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
 		}
-
-		public int depth { get; set; }
 	}
 
 	/// Draws textures through materials; here nothing is drawn.
@@ -296,11 +287,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public class TooltipAttribute : Attribute
 	{
-		public readonly string tooltip;
-
 		public TooltipAttribute(string tooltip)
 		{
-			this.tooltip = tooltip;
 		}
 	}
 }
