@@ -9,7 +9,7 @@ public class Voice:MonoBehaviour
 {
 	public void PlayVoice()
 	{
-		PlayVoiceByTextKey(GetComponent<Localization>().GetKey(), FindObjectOfType<ApplicationModel>());
+		PlayVoiceByTextKey(GetComponent<Localization>().GetKey(), null);
 	}
 
 	/// <summary>

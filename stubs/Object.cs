@@ -278,30 +278,18 @@ namespace UnityEngine
 			}
 		}
 
-		/// Unity's rule: public or [SerializeField], not [NonSerialized], not readonly, of a serializable type.
+		/// Unity's rule: public, not [NonSerialized], not readonly, of a serializable type.
 		private static bool IsSerialized(FieldInfo field)
 		{
 			if (field.IsInitOnly || field.IsLiteral || field.IsDefined(typeof(NonSerializedAttribute), false))
 			{
 				return false;
 			}
-			if (!field.IsPublic && !HasSerializeField(field))
+			if (!field.IsPublic)
 			{
 				return false;
 			}
 			return IsSerializableType(field.FieldType, true);
-		}
-
-		private static bool HasSerializeField(FieldInfo field)
-		{
-			foreach (object attribute in field.GetCustomAttributes(true))
-			{
-				if (attribute.GetType().Name == "SerializeField")
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		private static bool IsSerializableType(Type type, bool collectionAllowed)
