@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	/// Runs frames: pending Awake/OnEnable, Start, Update, mouse messages, LateUpdate, OnGUI, then the
+	/// Runs frames: pending Awake/OnEnable, Start, mouse messages, Update, LateUpdate, OnGUI, then the
 	/// Destroys of the frame and a pending scene load.
 	public static class EngineLoop
 	{
@@ -78,8 +78,8 @@ namespace UnityEngine
 						Send(component, Message.Start);
 					}
 				}
-				SendToStarted(components, Message.Update);
 				SendMouseEvents();
+				SendToStarted(components, Message.Update);
 				SendToStarted(sceneScripts.ToArray(), Message.LateUpdate);
 				GUILayout.frameLabels.Clear();
 				SendToStarted(sceneScripts.ToArray(), Message.OnGUI);
