@@ -120,13 +120,22 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
-	/// A texture with pixels in memory; here only its size.
+	/// A texture with its pixels in memory: four bytes a pixel, written white so the memory is in use.
 	public class Texture2D : Texture
 	{
+		private byte[] pixels;
+
 		public Texture2D(int width, int height)
 		{
-			this.width = width;
-			this.height = height;
+			SetSize(width, height);
+		}
+
+		private void SetSize(int w, int h)
+		{
+			width = w;
+			height = h;
+			pixels = new byte[w * h * 4];
+			Array.Fill(pixels, byte.MaxValue);
 		}
 
 		/// Takes the size from a PNG (IHDR) or JPEG (SOFn) header; false if the data is neither.
@@ -137,8 +146,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			width = w;
-			height = h;
+			SetSize(w, h);
 			return true;
 		}
 
