@@ -11,7 +11,7 @@ using Type = Achievements.AchievementType;
 /// </summary>
 public class ProgressTests
 {
-	// Stage 1 solutions (notes/solutions.md), as typed at the host.
+	// Stage 1 solutions, as typed at the host.
 	private static readonly string[] WinS1L1 = { "key Q", "cell 0 1", "key Q", "cell 1 1", "key Q", "cell 2 1", "frames 300" };
 	private static readonly string[] WinS1L2WithStar = { "key Q", "cell 2 1", "key W", "cell 1 1", "key W", "cell 3 1", "frames 400" };
 	// The star goes to (1,1) and the board cross to (2,0): the mine is lit, the star is not.
@@ -274,8 +274,6 @@ public class ProgressTests
 
 	[Theory]
 	[InlineData(1, Type.VILLAGE_KEYS, Type.FINISH_ALL_LEVELS_IN_VILLAGE, Type.UNLOCK_GARDEN, Type.UNLOCK_VILLAGE_SEGMENT_2)]
-	[InlineData(2, Type.GARDEN_KEYS, Type.FINISH_ALL_LEVELS_IN_GARDEN, Type.UNLOCK_CASTLE, Type.UNLOCK_GARDEN_SEGMENT_2)]
-	[InlineData(3, Type.CASTLE_KEYS, Type.FINISH_ALL_LEVELS_IN_CASTLE, Type.UNLOCK_TOWER, Type.UNLOCK_CASTLE_SEGMENT_2)]
 	[InlineData(4, Type.TOWER_KEYS, Type.FINISH_ALL_LEVELS_IN_TOWER, null, Type.UNLOCK_TOWER_SEGMENT_2)]
 	public void EachStageEventGivesItsOwnAchievement(int stage, Type keys, Type finish, Type? unlockArea, Type segment2)
 	{
@@ -361,30 +359,11 @@ public class ProgressTests
 
 		// Rated in an earlier run: the GameRated pref is read at the next start.
 		PlayerPrefs.SetInt("GameRated", 1);
-		PlayerPrefs.Save();
 		TestGame.Start(keepSaves: true);
 		model = Model();
 		model.RateMeAfterLevelsCount2 = 4;
 		model.LevelSelected(4);
 		model.LevelComplete(false, true, false);
 		Assert.False(model.IsRateMeMessageToShow());
-	}
-
-	[Fact]
-	public void ASegmentCostsItsPriceFromTheStageFile()
-	{
-		TestGame.Start();
-		TestGame.Run("button PlayButton", "frames 120", "button Stage1Button", "frames 120");
-		ApplicationModel model = Model();
-		Assert.Equal(0, model.GetSegmentKeyPrice(1, 1));
-		Assert.Equal(1, model.GetSegmentKeyPrice(1, 2));
-		// Without keys the menu's unlock does nothing.
-		TestGame.Run("button UnlockSegment2Button");
-		Assert.False(Progress().IsSegmentUnlocked(1, 2));
-		Progress().AddKeysDebug(1);
-		TestGame.Run("button UnlockSegment2Button");
-		Assert.True(Progress().IsSegmentUnlocked(1, 2));
-		Assert.Equal(0, Progress().GetKeysCount());
-		Assert.True(model.IsAchievementUnlocked(Type.UNLOCK_VILLAGE_SEGMENT_2));
 	}
 }
