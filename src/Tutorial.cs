@@ -205,6 +205,11 @@ public class Tutorial : MonoBehaviour
 	public void ShowTutorial()
 	{
 		hidden = false;
+		// The board unfroze the toolbar as the panel closed; frozen input keeps it frozen.
+		if (!Control.allowDetonatorClicking)
+		{
+			toolbar.Freeze(true);
+		}
 		avatar.SetActive(avatarVisible);
 		if (curtainsOn)
 		{
@@ -257,8 +262,8 @@ public class Tutorial : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A click reaches an empty field even while the input is frozen (a detonator chosen by its
-	/// key may be blinking), so frozen input refuses it here.
+	/// A click reaches an empty field even while the input is frozen (a detonator chosen before
+	/// the freeze may be blinking), so frozen input refuses it here.
 	/// </summary>
 	public bool EmptyFieldClicked(int x, int y)
 	{
@@ -436,7 +441,8 @@ public class Tutorial : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The player can neither click, drag nor rotate; only the play button works.
+	/// The player can neither click, drag, rotate nor choose by key (the toolbar's pieces are
+	/// frozen); only the play button works.
 	/// </summary>
 	public void FreezeInput()
 	{
@@ -444,6 +450,7 @@ public class Tutorial : MonoBehaviour
 		Control.allowToolbarClicking = false;
 		Control.allowDragAndDrop = false;
 		Control.allowRotation = false;
+		toolbar.Freeze(true);
 	}
 
 	public void UnfreezeInput()
@@ -452,6 +459,7 @@ public class Tutorial : MonoBehaviour
 		Control.allowToolbarClicking = true;
 		Control.allowDragAndDrop = true;
 		Control.allowRotation = true;
+		toolbar.Unfreeze(true);
 	}
 
 	public void AllowToolbarClicking(bool allow)

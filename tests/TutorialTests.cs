@@ -22,6 +22,11 @@ public class TutorialTests
 		return tutorial.avatar.activeInHierarchy ? tutorial.avatarText.key : null;
 	}
 
+	private static bool AnythingPicked()
+	{
+		return System.Array.Exists(Object.FindObjectsOfType<DetonatorScript>(), detonator => detonator.IsBlinking());
+	}
+
 	private static Board Board
 	{
 		get { return TestGame.Find<Board>(); }
@@ -63,8 +68,10 @@ public class TutorialTests
 		TestGame.Start();
 		OpenTutorial(4);
 		Assert.Equal("TUTORIAL_S4_L1_01", AvatarText());
-		// Frozen input: a click on the toolbar picks nothing.
-		TestGame.Run("key W", "cell 2 4", "frames 30");
+		// Frozen input: a key picks nothing, a click on the field places nothing.
+		TestGame.Run("key W");
+		Assert.False(AnythingPicked());
+		TestGame.Run("cell 2 4", "frames 30");
 		Assert.Null(Board.GetBoardPiece(Board.BOARD_LAYER_MAIN, 2, 4));
 		// The star, dragged to the glowing field, is refused and goes back to the toolbar.
 		TestGame.Run("button TutorialPlayButton", "frames 60");
@@ -90,7 +97,9 @@ public class TutorialTests
 		Assert.Null(AvatarText());
 		TestGame.Run("button SoundButton", "frames 120");
 		Assert.Null(AvatarText());
-		TestGame.Run("button AudioBackButton", "frames 10");
+		// Back from the panel, the input is still frozen for the step.
+		TestGame.Run("button AudioBackButton", "frames 10", "key Q");
+		Assert.False(AnythingPicked());
 		Assert.Null(AvatarText());
 		TestGame.Run("frames 30");
 		Assert.Equal("TUTORIAL_S2_L1_03", AvatarText());
