@@ -220,6 +220,18 @@ public class PlayTests
 		Assert.True(progress.IsLevelComplete(1, 1));
 	}
 
+	[Fact]
+	public void ADetonatorBuiltUnderTheRestingMouseHasItsStartFirst()
+	{
+		TestGame.Start();
+		TestGame.Run("button PlayButton", "frames 120", "button UnlockAllButton", "button Stage2Button", "frames 120",
+			"button Level1Button", "frames 300");
+		// The win leaves the mouse on cell 3 2, where the next level has its fixed circle.
+		TestGame.Run("key W", "cell 0 1", "key W", "cell 2 1", "key E", "cell 1 2", "key E", "cell 3 2", "frames 300",
+			"button NextLevelWithoutBonusButton", "frames 300", "key Q", "cell 0 1", "key W", "cell 2 1", "frames 300");
+		Assert.True(TestGame.Find<ApplicationModel>().GetPlayerProgress().IsLevelComplete(2, 2));
+	}
+
 	private static Board PlayStarLevel()
 	{
 		return Play("star", new[] { "*..$", "....", "...." }, 0, 1, Toolbar(cross: 2, star: 1), new[] { "....", "nnl.", "...." });
