@@ -202,7 +202,7 @@ public static class SceneUI
 		{
 			int segmentNumber = segment;
 			GameObject locked = Make.Obj("Segment" + segment + "Locked", canvas.levelsPanel);
-			Make.Text("Segment" + segment + "LockedText", locked, null, "Segment " + segment + " locked, keys needed:");
+			Make.Text("Segment" + segment + "LockedText", locked, "MENU_SEGMENT_LOCKED").GetComponent<Localization>().values = new[] { segment.ToString() };
 			canvas.segmentPriceTexts.Add(Make.Text("Segment" + segment + "Price", locked, null));
 			Make.Button("UnlockSegment" + segment + "Button", locked, () => canvas.UnlockSegmentClicked(segmentNumber), "MENU_UNLOCK");
 			canvas.segmentLockedObjects.Add(locked);
