@@ -288,6 +288,15 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void FillMemoryKeepsANewTextureEveryFrame()
+	{
+		TestGame.Start();
+		long before = GC.GetTotalMemory(true);
+		TestGame.Run("button CrashMemoryButton", "frames 20");
+		Assert.True(GC.GetTotalMemory(false) - before >= 20L * 1024 * 1024 * 4);
+	}
+
+	[Fact]
 	public void ResetSettingsForgetsTheChosenLanguage()
 	{
 		TestGame.Start();
