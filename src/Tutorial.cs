@@ -219,7 +219,7 @@ public class Tutorial : MonoBehaviour
 	}
 
 	// -----------------------------------------------------------------------------------------
-	// events from the board and the toolbar
+	// events from the board and the toolbar (the stop-blinking and dragging ones no script takes)
 	// -----------------------------------------------------------------------------------------
 
 	/// <summary>
@@ -252,13 +252,12 @@ public class Tutorial : MonoBehaviour
 		return script.DetonatorEnterOnBoardField(sourceX, sourceY, type, direction, targetX, targetY);
 	}
 
+	/// <summary>
+	/// No script judges a drag from the toolbar but by its drop (DetonatorEnterOnBoardField).
+	/// </summary>
 	public bool DraggedFromToolbarToBoard(DetonatorType type, int targetX, int targetY)
 	{
-		if (!script)
-		{
-			return true;
-		}
-		return script.DraggedFromToolbarToBoard(type, targetX, targetY);
+		return true;
 	}
 
 	/// <summary>
@@ -271,7 +270,7 @@ public class Tutorial : MonoBehaviour
 		{
 			return true;
 		}
-		return Control.allowDetonatorClicking && script.EmptyFieldClicked(x, y);
+		return Control.allowDetonatorClicking;
 	}
 
 	public bool Rotate(int x, int y, Directions direction)
@@ -280,7 +279,7 @@ public class Tutorial : MonoBehaviour
 		{
 			return true;
 		}
-		return Control.allowRotation && script.Rotate(x, y, direction);
+		return Control.allowRotation;
 	}
 
 	public void FieldLightenUp(int x, int y)
@@ -301,10 +300,6 @@ public class Tutorial : MonoBehaviour
 
 	public void DetonatorOnBoardStopBlinking(DetonatorType type, int x, int y)
 	{
-		if (script)
-		{
-			script.DetonatorOnBoardStopBlinking(type, x, y);
-		}
 	}
 
 	public void DetonatorInToolbarStartBlinking(DetonatorType type)
@@ -317,26 +312,14 @@ public class Tutorial : MonoBehaviour
 
 	public void DetonatorInToolbarStopBlinking(DetonatorType type)
 	{
-		if (script)
-		{
-			script.DetonatorInToolbarStopBlinking(type);
-		}
 	}
 
 	public void StartDraggingFromToolbar(DetonatorType type)
 	{
-		if (script)
-		{
-			script.StartDraggingFromToolbar(type);
-		}
 	}
 
 	public void CancelDraggingFromToolbar(DetonatorType type)
 	{
-		if (script)
-		{
-			script.CancelDraggingFromToolbar(type);
-		}
 	}
 
 	// -----------------------------------------------------------------------------------------

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the tutorial scripts. Tutorial adds the script named by the level file, starts it, and
-/// hands it every player event. The hooks that answer with a bool may refuse a move; by default
-/// they allow it, and the other hooks do nothing.
+/// hands it the player events that the scripts take. DetonatorEnterOnBoardField may refuse a move;
+/// by default it allows it, and the other hooks do nothing.
 /// </summary>
 public abstract class TutorialScript : MonoBehaviour
 {
@@ -32,21 +32,6 @@ public abstract class TutorialScript : MonoBehaviour
 		return true;
 	}
 
-	public virtual bool DraggedFromToolbarToBoard(DetonatorType type, int targetX, int targetY)
-	{
-		return true;
-	}
-
-	public virtual bool EmptyFieldClicked(int x, int y)
-	{
-		return true;
-	}
-
-	public virtual bool Rotate(int x, int y, Directions direction)
-	{
-		return true;
-	}
-
 	public virtual void FieldLightenUp(int x, int y)
 	{
 	}
@@ -55,23 +40,7 @@ public abstract class TutorialScript : MonoBehaviour
 	{
 	}
 
-	public virtual void DetonatorOnBoardStopBlinking(DetonatorType type, int x, int y)
-	{
-	}
-
 	public virtual void DetonatorInToolbarStartBlinking(DetonatorType type)
-	{
-	}
-
-	public virtual void DetonatorInToolbarStopBlinking(DetonatorType type)
-	{
-	}
-
-	public virtual void StartDraggingFromToolbar(DetonatorType type)
-	{
-	}
-
-	public virtual void CancelDraggingFromToolbar(DetonatorType type)
 	{
 	}
 }
