@@ -262,7 +262,10 @@ public static class ScreenPrinter
 		Console.WriteLine("curtains on, circles: " + (targets.Count == 0 ? "none" : string.Join(", ", targets)));
 	}
 
-	private static char PieceChar(BoardPiece main, BoardPiece floor)
+	/// <summary>
+	/// A cell's letter as in a level file (the legend's).
+	/// </summary>
+	public static char PieceChar(BoardPiece main, BoardPiece floor)
 	{
 		if (!main)
 		{

@@ -8,9 +8,21 @@ using Xunit;
 /// Playing a level from the menu: loading, moves, light, winning and the game panel's buttons, on
 /// small levels of the tests' own making put in place of the first level of stage 1.
 /// </summary>
-public class PlayTests
+public class PlayTests : IDisposable
 {
 	private static readonly int[] NoToolbar = new int[8];
+	private static readonly string LevelsFolder = Path.Combine(AppContext.BaseDirectory, "Resources", "Levels");
+
+	/// <summary>
+	/// The level files a test wrote go when it ends.
+	/// </summary>
+	public void Dispose()
+	{
+		foreach (string file in Directory.GetFiles(LevelsFolder, "test_*.txt"))
+		{
+			File.Delete(file);
+		}
+	}
 
 	/// <summary>
 	/// Starts the game with an own level in place of level 1 of stage 1, and opens it from the menu.
@@ -31,7 +43,7 @@ public class PlayTests
 		hints = hints ?? rows.Select(row => new string('.', row.Length)).ToArray();
 		string text = "LEVEL\n" + name + "\n" + rows[0].Length + "\n" + rows.Length + "\n1 " + (startX + 1) + " " + (startY + 1) + "\n"
 			+ string.Join("\n", rows) + "\n" + string.Join("\n", toolbar) + "\n" + string.Join("\n", hints) + "\n" + extra;
-		File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Levels", "test_" + name + ".txt"), text);
+		File.WriteAllText(Path.Combine(LevelsFolder, "test_" + name + ".txt"), text);
 		TestGame.Start();
 		TestGame.Find<ApplicationModel>().GetLevelDataOfCurrentStage(1).levelName = "test_" + name;
 	}
@@ -54,9 +66,7 @@ public class PlayTests
 			{
 				BoardPiece main = board.GetBoardPiece(Board.BOARD_LAYER_MAIN, x, y);
 				BoardPiece floor = board.GetBoardPiece(Board.BOARD_LAYER_FLOOR, x, y);
-				pieces += main is DetonatorScript d ? (d.IsMovable() ? (char)d.GetCharSignatureForMovableDetonator() : char.ToUpper((char)d.GetCharSignatureForMovableDetonator()))
-					: main is GateScript g ? "?8624"[(int)g.GetGateDirection()]
-					: main ? ".#??*@$"[(int)main.GetBoardPieceType()] : floor ? '.' : '_';
+				pieces += ScreenPrinter.PieceChar(main, floor);
 				light += (main ? main : floor) is BoardPiece p ? (p.IsLighten() ? '+' : '-') : '_';
 			}
 			pieces += "/";
