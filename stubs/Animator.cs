@@ -21,15 +21,10 @@ namespace UnityEngine
 			return bools.TryGetValue(name, out value) && value;
 		}
 
-		/// Sets a trigger; it stays set until ResetTrigger or until GetTrigger reads it.
+		/// Sets a trigger; it stays set until GetTrigger reads it.
 		public void SetTrigger(string name)
 		{
 			triggers.Add(name);
-		}
-
-		public void ResetTrigger(string name)
-		{
-			triggers.Remove(name);
 		}
 
 		/// Whether the trigger was set; reading it consumes it, as a transition would.

@@ -86,8 +86,8 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
 		public static bool fullScreen { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static ScreenOrientation orientation { get; set; }
+		public static int sleepTimeout { get; set; }
 
 		public static float dpi
 		{
@@ -104,44 +104,43 @@ namespace UnityEngine
 		internal static void ResetState()
 		{
 			SetResolution(1280, 720, false);
-			orientation = ScreenOrientation.LandscapeLeft;
-			sleepTimeout = SleepTimeout.SystemSetting;
+			orientation = default(ScreenOrientation);
+			sleepTimeout = 0;
 		}
 	}
 
 	/// How the screen is turned.
 	public enum ScreenOrientation
 	{
-		LandscapeLeft = 3,
-		LandscapeRight = 4
+		LandscapeLeft,
+		LandscapeRight
 	}
 
 	/// Values of Screen.sleepTimeout.
 	public class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	/// The operating system's language.
 	public enum SystemLanguage
 	{
-		Chinese = 6,
-		Dutch = 9,
-		English = 10,
-		French = 14,
-		German = 15,
-		Italian = 21,
-		Japanese = 22,
-		Korean = 23,
-		Polish = 27,
-		Portuguese = 28,
-		Russian = 30,
-		Spanish = 34,
-		Turkish = 37,
-		Ukrainian = 38,
-		ChineseSimplified = 40,
-		ChineseTraditional = 41
+		Chinese,
+		Dutch,
+		English,
+		French,
+		German,
+		Italian,
+		Japanese,
+		Korean,
+		Polish,
+		Portuguese,
+		Russian,
+		Spanish,
+		Turkish,
+		Ukrainian,
+		ChineseSimplified,
+		ChineseTraditional
 	}
 
 	/// The frame clock.
@@ -204,7 +203,7 @@ namespace UnityEngine
 
 		/// Writes the file: one "type<TAB>key<TAB>value" a line (i, f or s; tabs, line breaks and
 		/// backslashes escaped).
-		public static void Save()
+		private static void Save()
 		{
 			StringBuilder text = new StringBuilder();
 			foreach (KeyValuePair<string, object> pair in Values)
@@ -291,27 +290,17 @@ namespace UnityEngine
 	{
 		public static void Log(object message)
 		{
-			Console.WriteLine(Text(message));
-		}
-
-		public static void LogWarning(object message)
-		{
-			Console.WriteLine("Warning: " + Text(message));
+			Console.WriteLine(message);
 		}
 
 		public static void LogError(object message)
 		{
-			Console.WriteLine("Error: " + Text(message));
+			Console.WriteLine("Error: " + message);
 		}
 
 		public static void LogException(Exception exception)
 		{
 			Console.WriteLine(exception.ToString());
-		}
-
-		private static string Text(object message)
-		{
-			return message == null ? "Null" : message.ToString();
 		}
 	}
 }

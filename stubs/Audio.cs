@@ -13,7 +13,7 @@ namespace UnityEngine
 		private bool playing;
 
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
+		public float volume { get; set; }
 		public bool loop { get; set; }
 
 		/// True from Play until Stop (a clip never ends by itself here).

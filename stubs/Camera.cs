@@ -9,9 +9,9 @@ namespace UnityEngine
 		private bool aspectSet;
 
 		/// Half the view's height in world units.
-		public float orthographicSize { get; set; } = 5f;
-		public float fieldOfView { get; set; } = 60f;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+		public float orthographicSize { get; set; }
+		public float fieldOfView { get; set; }
+		public Color backgroundColor { get; set; }
 		public RenderTexture targetTexture { get; set; }
 
 		public int pixelWidth

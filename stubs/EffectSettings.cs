@@ -12,5 +12,5 @@ public class EffectSettings : MonoBehaviour
 	/// Fly along MoveVector instead of to Target.
 	public bool UseMoveVector;
 	/// Units a second.
-	public float MoveSpeed = 1f;
+	public float MoveSpeed;
 }

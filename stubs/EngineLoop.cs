@@ -441,7 +441,7 @@ namespace UnityEngine
 			Action builder;
 			if (!SceneManager.builders.TryGetValue(buildIndex, out builder))
 			{
-				Debug.LogError("Scene with build index " + buildIndex + " couldn't be loaded because it has not been registered");
+				Debug.LogError("LoadScene: no scene registered under build index " + buildIndex);
 				return;
 			}
 			foreach (GameObject gameObject in sceneObjects.ToArray())

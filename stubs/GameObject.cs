@@ -29,7 +29,7 @@ namespace UnityEngine
 			get { return transformComponent; }
 		}
 
-		public string tag { get; set; } = "Untagged";
+		public string tag { get; set; }
 
 		public bool activeSelf
 		{

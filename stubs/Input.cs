@@ -95,27 +95,27 @@ namespace UnityEngine
 		}
 	}
 
-	/// Keys and mouse buttons.
+	/// Keys and mouse buttons; Mouse1 follows Mouse0, as Mouse0 + button is a button's code.
 	public enum KeyCode
 	{
-		Escape = 27,
-		A = 97,
-		D = 100,
-		E = 101,
-		F = 102,
-		Q = 113,
-		R = 114,
-		S = 115,
-		W = 119,
-		X = 120,
-		Mouse0 = 323,
-		Mouse1 = 324
+		Escape,
+		A,
+		D,
+		E,
+		F,
+		Q,
+		R,
+		S,
+		W,
+		X,
+		Mouse0,
+		Mouse1
 	}
 
 	/// How the device is held.
 	public enum DeviceOrientation
 	{
 		Unknown,
-		LandscapeRight = 4
+		LandscapeRight
 	}
 }

@@ -21,11 +21,6 @@ namespace UnityEngine
 		{
 			return new Vector3(v.x, v.y, 0f);
 		}
-
-		public override string ToString()
-		{
-			return string.Format("({0:F2}, {1:F2})", x, y);
-		}
 	}
 
 	/// A 3D vector.
@@ -67,11 +62,6 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float d)
 		{
 			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
-
-		public override string ToString()
-		{
-			return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z);
 		}
 	}
 
@@ -176,13 +166,6 @@ namespace UnityEngine
 
 		public Color(float r, float g, float b) : this(r, g, b, 1f)
 		{
-		}
-
-		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-
-		public override string ToString()
-		{
-			return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 		}
 	}
 

@@ -83,11 +83,6 @@ namespace UnityEngine
 			return RuntimeHelpers.GetHashCode(this);
 		}
 
-		public override string ToString()
-		{
-			return name + " (" + GetType().FullName + ")";
-		}
-
 		/// Destroys a GameObject (with its children) or a component at the end of the frame.
 		public static void Destroy(Object obj)
 		{
@@ -163,7 +158,6 @@ namespace UnityEngine
 		// -------------------------------------------------------------------------------------
 
 		private static readonly Assembly engineAssembly = typeof(Object).Assembly;
-		private const int maxCopyDepth = 10;
 
 		/// Copies the original's whole GameObject hierarchy (a component's: then returns the copy's
 		/// component), places the root at the world position and rotation under the parent, and runs
@@ -172,7 +166,7 @@ namespace UnityEngine
 		{
 			if (!original)
 			{
-				throw new ArgumentException("The Object you want to instantiate is null.");
+				throw new ArgumentException("Instantiate: the original is null or destroyed.");
 			}
 			GameObject sourceRoot = original as GameObject;
 			if (original is Component)
@@ -181,9 +175,7 @@ namespace UnityEngine
 			}
 			if (sourceRoot == null)
 			{
-				Object copy = (Object)original.MemberwiseClone();
-				copy.name = original.name + "(Clone)";
-				return copy;
+				return (Object)original.MemberwiseClone();
 			}
 
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -195,7 +187,6 @@ namespace UnityEngine
 			try
 			{
 				root = CopyGameObject(sourceRoot, null, map, sourceComponents, copiedComponents);
-				root.name = sourceRoot.name + "(Clone)";
 				for (int i = 0; i < sourceComponents.Count; i++)
 				{
 					CopyFields(sourceComponents[i], copiedComponents[i], map);
@@ -272,7 +263,7 @@ namespace UnityEngine
 				{
 					if (engineType || IsSerialized(field))
 					{
-						field.SetValue(copy, CopyValue(field.GetValue(source), engineType, map, 0));
+						field.SetValue(copy, CopyValue(field.GetValue(source), engineType, map));
 					}
 				}
 			}
@@ -323,7 +314,7 @@ namespace UnityEngine
 
 		/// A field value for the copy: references into the copied hierarchy are remapped, lists and
 		/// arrays are new collections, serializable plain objects are deep copies.
-		private static object CopyValue(object value, bool engineType, Dictionary<Object, Object> map, int depth)
+		private static object CopyValue(object value, bool engineType, Dictionary<Object, Object> map)
 		{
 			if (value == null || value is string)
 			{
@@ -354,7 +345,7 @@ namespace UnityEngine
 				Array array = Array.CreateInstance(type.GetElementType(), source.Length);
 				for (int i = 0; i < source.Length; i++)
 				{
-					array.SetValue(CopyValue(source.GetValue(i), engineType, map, depth + 1), i);
+					array.SetValue(CopyValue(source.GetValue(i), engineType, map), i);
 				}
 				return array;
 			}
@@ -363,17 +354,13 @@ namespace UnityEngine
 				IList list = (IList)Activator.CreateInstance(type);
 				foreach (object item in (IList)value)
 				{
-					list.Add(CopyValue(item, engineType, map, depth + 1));
+					list.Add(CopyValue(item, engineType, map));
 				}
 				return list;
 			}
-			if (depth >= maxCopyDepth)
-			{
-				return engineType ? value : null;
-			}
 			if (type.Assembly == engineAssembly)
 			{
-				return type.IsValueType ? value : CopyAllFields(value, map, depth);
+				return type.IsValueType ? value : CopyAllFields(value, map);
 			}
 			if (engineType)
 			{
@@ -402,7 +389,7 @@ namespace UnityEngine
 				{
 					if (IsSerialized(field))
 					{
-						field.SetValue(copy, CopyValue(field.GetValue(value), false, map, depth + 1));
+						field.SetValue(copy, CopyValue(field.GetValue(value), false, map));
 					}
 				}
 			}
@@ -410,7 +397,7 @@ namespace UnityEngine
 		}
 
 		/// A copy of a plain engine object (an event, a style) with all its fields copied.
-		private static object CopyAllFields(object value, Dictionary<Object, Object> map, int depth)
+		private static object CopyAllFields(object value, Dictionary<Object, Object> map)
 		{
 			Type type = value.GetType();
 			object copy = RuntimeHelpers.GetUninitializedObject(type);
@@ -418,7 +405,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo field in declaring.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
-					field.SetValue(copy, CopyValue(field.GetValue(value), true, map, depth + 1));
+					field.SetValue(copy, CopyValue(field.GetValue(value), true, map));
 				}
 			}
 			return copy;

@@ -13,7 +13,7 @@ namespace UnityEngine
 	/// A box: size in local space.
 	public class BoxCollider : Collider
 	{
-		public Vector3 size { get; set; } = Vector3.one;
+		public Vector3 size { get; set; }
 	}
 
 	/// A physics body; nothing is simulated.

@@ -8,14 +8,14 @@ namespace UnityEngine
 	/// Draws an object; here it keeps its sorting values.
 	public class Renderer : Component
 	{
-		public string sortingLayerName { get; set; } = "Default";
+		public string sortingLayerName { get; set; }
 		public int sortingOrder { get; set; }
 	}
 
 	/// Draws a sprite.
 	public class SpriteRenderer : Renderer
 	{
-		public Color color { get; set; } = Color.white;
+		public Color color { get; set; }
 		public Vector2 size { get; set; }
 	}
 
@@ -101,8 +101,7 @@ namespace UnityEngine
 	/// How a texture is sampled.
 	public enum FilterMode
 	{
-		Point,
-		Bilinear
+		Point
 	}
 
 	/// How a texture repeats outside 0..1.
@@ -116,7 +115,7 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public FilterMode filterMode { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
@@ -258,17 +257,9 @@ namespace UnityEngine
 		/// The labels of the current frame, cleared by the loop before OnGUI.
 		public static List<string> frameLabels = new List<string>();
 
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
+		public static void Label(string text, GUIStyle style)
 		{
 			frameLabels.Add(text);
-		}
-	}
-
-	/// A layout option of GUILayout.
-	public sealed class GUILayoutOption
-	{
-		private GUILayoutOption()
-		{
 		}
 	}
 

@@ -21,11 +21,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in listeners.ToArray())
@@ -62,16 +57,16 @@ namespace UnityEngine.UI
 	{
 		private Material currentMaterial;
 
-		public virtual Color color { get; set; } = Color.white;
+		public virtual Color color { get; set; }
 
-		/// The material set, or the default UI material.
+		/// The material set, or a blank one.
 		public virtual Material material
 		{
 			get
 			{
 				if (currentMaterial == null)
 				{
-					currentMaterial = new Material(Shader.Find("UI/Default"));
+					currentMaterial = new Material((Shader)null);
 				}
 				return currentMaterial;
 			}
@@ -92,7 +87,7 @@ namespace UnityEngine.UI
 	public class Image : Graphic
 	{
 		public Sprite sprite { get; set; }
-		public float fillAmount { get; set; } = 1f;
+		public float fillAmount { get; set; }
 	}
 
 	/// A UI element that the player can use when interactable.
