@@ -242,6 +242,24 @@ public class PlayTests : IDisposable
 		Assert.True(TestGame.Find<ApplicationModel>().GetPlayerProgress().IsLevelComplete(2, 2));
 	}
 
+	[Fact]
+	public void MirrorCrossAndCircleArePickedByKeyAndByClickAndLightTheirMines()
+	{
+		TestGame.Start();
+		TestGame.Find<ApplicationModel>().GetLevelDataOfCurrentStage(1).levelName = "s3_l2";
+		TestGame.OpenLevel(1, 1);
+		Board board = TestGame.Find<Board>();
+		TestGame.Run("key Q", "cell 0 1", "key W", "cell 1 1", "key Q", "cell 2 0", "key W", "cell 3 0", "key Q", "cell 4 1");
+		// The mirror circle by its key D lights the mine beside it; the mirror cross, by a click on
+		// its stack, the last one.
+		TestGame.Run("key D", "cell 0 2");
+		Assert.Equal("_++++_/++_+++/++__+-/_+---_/", Light(board));
+		Program.Click(Slot(board, DetonatorType.MirrorCrossDetonator));
+		TestGame.Run("cell 1 3", "frames 300");
+		Assert.EndsWith(" 00000000", State(board));
+		Assert.True(TestGame.Find<ApplicationModel>().GetPlayerProgress().IsLevelCompleteWithBonus(1, 1));
+	}
+
 	private static Board PlayStarLevel()
 	{
 		return Play("star", new[] { "*..$", "....", "...." }, 0, 1, Toolbar(cross: 2, star: 1), new[] { "....", "nnl.", "...." });
