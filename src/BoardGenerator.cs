@@ -112,13 +112,16 @@ class BoardGenerator {
         // And we will check it by putting detonator - calculate light - remove detonator - calculate light
         try
         {
-            // A rejected detonator goes back to the toolbar, so this loop keeps retrying until
-            // every detonator is placed.
+            // A rejected detonator goes back to the toolbar and its cell is not tried again until a
+            // detonator is placed, so this loop ends once every detonator is placed or no lit free
+            // cell is left to try. The detonators left stay in the toolbar.
+            List<Vector2> rejectedFields = new List<Vector2>();
             while (toolbar.GetDetonatorsCount() > 0) {
                 List<Vector2> emptyFields = GetEmptyFieldList(true, false);
+                int lightenedFieldsCount = emptyFields.Count;
+                emptyFields.RemoveAll(rejectedFields.Contains);
+                if (emptyFields.Count <= 0) break;
 
-                // If no lit cell is free, rand.Next(0) returns 0 and indexing the empty list
-                // throws. The catch below then ends Phase 2.
                 int randPos = rand.Next(emptyFields.Count);
                 DetonatorScript detonator = RetrieveRandomDetonatorWithRandomDirection();
                 board.SetBoard((int)emptyFields[randPos].x, (int)emptyFields[randPos].y, detonator);
@@ -130,10 +133,14 @@ class BoardGenerator {
                 // The occupied cell leaves the lit list, so the new detonator must light at least
                 // one new cell to keep the count. For example, 10 lit cells before placement need
                 // 10 or more after it.
-                if (checkEmptyFields.Count < emptyFields.Count) {
+                if (checkEmptyFields.Count < lightenedFieldsCount) {
                     //we have reduced light fields - we out generate field
                     board.SetBoard((int)emptyFields[randPos].x, (int)emptyFields[randPos].y, null);
                     toolbar.AddDetonator(detonator, false, true);
+                    board.UpdateLights(true, true);
+                    rejectedFields.Add(emptyFields[randPos]);
+                } else {
+                    rejectedFields.Clear();
                 }
             }
         }
