@@ -268,7 +268,7 @@ public class Board : MonoBehaviour, BoardPieceHolder
 	}
 
 	internal Vector2 GetStartPoint(int i){		
-		return startingPoints.ToArray () [0];
+		return startingPoints [i];
 	}
 
 	/// <summary>
@@ -1087,7 +1087,7 @@ public class Board : MonoBehaviour, BoardPieceHolder
 
 		Vector3 startingPosition = board [BOARD_LAYER_MAIN] [bonusPositionY] [bonusPositionX].transform.position;
 
-		GameObject effect = Instantiate (keyStrikeEffectPC, startingPosition, Quaternion.identity, null) as GameObject;
+		GameObject effect = Instantiate (applicationModel.IsSmallScreenDevice () ? keyStrikeEffectMobile : keyStrikeEffectPC, startingPosition, Quaternion.identity, null) as GameObject;
 		EffectSettings effectSettings = effect.GetComponent<EffectSettings> ();
 		effectSettings.UseMoveVector = true;
 		effectSettings.MoveVector = keyCounterPositionWorld - startingPosition;
@@ -1435,7 +1435,8 @@ public class Board : MonoBehaviour, BoardPieceHolder
 
 	/// <summary>
 	/// With hideBoardBeforeSummary, the first call starts hiding the board and Update calls again
-	/// once it is invisible. The summary panels open only when the board is invisible.
+	/// once it is invisible. Without it, the summary is queued at once and the board starts hiding.
+	/// The summary panels open only when the board is invisible.
 	/// </summary>
 	public void ShowFinalSummary(){
 		bool isAnyPanelVisible = false;
@@ -1452,6 +1453,10 @@ public class Board : MonoBehaviour, BoardPieceHolder
 					toShowSummary = true;
 				} else {
 					toShowSummary = false;
+					if (!hideBoardBeforeSummary) {
+						applicationModel.PlaySound (startHidingSound);
+						buildingState = BoardBuildingStates.BOARD_HIDING_PHASE1;
+					}
 					if (isLevelWithBonus) {
 						summaryWithKeyPanelToShow = true;
 						applicationModel.PlaySound (levelCompleteWithKeySound);

@@ -219,6 +219,8 @@ public class PlayTests : IDisposable
 	public void AWinNeedsEveryMineLitAndEveryStayAliverDark()
 	{
 		Board board = Play("win", new[] { "*@...", "...*.", "*...." }, 1, 1, Toolbar(star: 1, circle: 2));
+		// The scripts' default: the board is not hidden before the summary is queued.
+		board.hideBoardBeforeSummary = false;
 		PlayerProgress progress = TestGame.Find<ApplicationModel>().GetPlayerProgress();
 		TestGame.Run("key W", "cell 1 1");
 		Assert.Equal("+-+--/-+---/+-+--/", Light(board));
@@ -228,6 +230,28 @@ public class PlayTests : IDisposable
 		Assert.False(progress.IsLevelComplete(1, 1));
 		Drag(Slot(board, DetonatorType.StarDetonator), ScreenPrinter.CellToScreen(1, 1));
 		Assert.True(progress.IsLevelComplete(1, 1));
+		TestGame.Run("frames 300");
+		Assert.True(TestGame.Find<GameCanvas>().summaryWithoutKeyPanel.gameObject.activeSelf);
+	}
+
+	/// <summary>
+	/// The generator puts one cross on the first start field, and another cross only where it
+	/// lights a cell that nothing lit: there is no such cell here, whether the other cells are lit
+	/// by the first cross or are a second start field. The crosses stay in the toolbar and the
+	/// mines go on the lit cells.
+	/// </summary>
+	[Theory]
+	[InlineData("1 2 1", "*.*/ -+-/ 30000000")]
+	[InlineData("2 1 1 2 1", ".*/ ++/ 30000000")]
+	public void AGeneratorWithNoCellForItsDetonatorsLeavesThemInTheToolbar(string startFields, string state)
+	{
+		string row = new string('.', state.IndexOf('/'));
+		File.WriteAllText(Path.Combine(LevelsFolder, "test_generated.txt"),
+			"GENERATOR 2 0\ngenerated\n" + row.Length + "\n1\n" + startFields + "\n" + row + "\n3\n0\n0\n0\n0\n0\n0\n0\n");
+		TestGame.Start();
+		TestGame.Find<ApplicationModel>().GetLevelDataOfCurrentStage(1).levelName = "test_generated";
+		TestGame.OpenLevel(1, 1);
+		Assert.Equal(state, State(TestGame.Find<Board>()));
 	}
 
 	[Fact]
