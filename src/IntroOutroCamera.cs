@@ -51,9 +51,11 @@ public class IntroOutroCamera:MonoBehaviour
 
 				if (animationFinished != null)
 				{
-					// The callback is cleared after one call, so each fade notifies once.
-					animationFinished();
+					// The callback is cleared before its one call, so each fade notifies once and
+					// one that it sets for a new fade stays.
+					AnimationFinishedDelegate finished = animationFinished;
 					animationFinished = null;
+					finished();
 				}
 			}
 		}

@@ -84,17 +84,19 @@ public class LevelSelectCamera : MonoBehaviour {
             float factor = animTime / changeCameraAnimationTime;
             if (factor >= 1) {
                 //animation finished
-                if (changeCameraAnimationFinished != null) {
-                    changeCameraAnimationFinished();
-                    // Cleared after the call so each callback fires only once.
-                    changeCameraAnimationFinished = null;
-                }
                 // A forward animation ends in StageCameraChanged and a back animation ends in
                 // StateNormal. After that, OnRenderImage falls back to a plain blit.
                 if (currentState == CameraState.StateChangeCameraAnim) {
                     currentState = CameraState.StageCameraChanged;
                 } else {
                     currentState = CameraState.StateNormal;
+                }
+                if (changeCameraAnimationFinished != null) {
+                    // Cleared before the call so each callback fires only once, and an animation
+                    // that the callback starts keeps its state and its own callback.
+                    ChangeCameraAnimationFinishedDelegate finished = changeCameraAnimationFinished;
+                    changeCameraAnimationFinished = null;
+                    finished();
                 }
             }
         }

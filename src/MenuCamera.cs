@@ -120,8 +120,9 @@ public class MenuCamera : MonoBehaviour {
                     currentState = CameraState.StateNormal;
                 }
 				if (animationFinished != null) {
-					animationFinished();
+					AnimationFinishedDelegate finished = animationFinished;
 					animationFinished = null;
+					finished();
 				}
             }          
         } else if(currentState == CameraState.StateSelectZoomIn || currentState == CameraState.StateSelectZoomOut)
@@ -164,8 +165,9 @@ public class MenuCamera : MonoBehaviour {
                     currentState = CameraState.StateNormal;
                 }
 				if (animationFinished != null) {
-					animationFinished();
+					AnimationFinishedDelegate finished = animationFinished;
 					animationFinished = null;
+					finished();
 				}
             }
         }

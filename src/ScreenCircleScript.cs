@@ -203,11 +203,12 @@ public class ScreenCircleScript : MonoBehaviour
                 }
 
                 // The state has already changed when the callback runs, and the callback is
-                // cleared after it fires.
+                // cleared before it fires, so one that it sets for a new fade stays.
                 if (animationFinished != null)
                 {
-                    animationFinished();
+                    AnimationFinishedDelegate finished = animationFinished;
                     animationFinished = null;
+                    finished();
                 }
             }
         }
