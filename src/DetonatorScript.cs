@@ -918,6 +918,7 @@ public class DetonatorScript : BoardPiece
             // The rotation cycle depends on the Directions enum order. Up through Left must be
             // consecutive with Left highest, because a value past Left wraps back to Up. ARROW_X
             // and ARROW_Y are indexed by the same enum values.
+            Directions oldDirection = detonatorDirection;
             Directions newDirection = detonatorDirection + 1;
             if (newDirection > Directions.Left)
             {
@@ -934,7 +935,7 @@ public class DetonatorScript : BoardPiece
                 SetDirection(newDirection);
                 ((Board)parent).UpdateLights(false, false);
             }
-            ((Board)parent).OnRotate(posX, posY, detonatorDirection, newDirection);
+            ((Board)parent).OnRotate(posX, posY, oldDirection, newDirection);
         }
     }
 
@@ -1115,21 +1116,21 @@ public class DetonatorScript : BoardPiece
                         AudioClip sound = null;
                         if (playSound)
                         {
-                            // effectSound and strikeEffectPC are indexed by (int)detonatorType.
-                            // Their inspector order must follow the DetonatorType order listed in
-                            // the tooltips, or the wrong effect plays or the index runs out of
-                            // range.
+                            // effectSound, strikeEffectPC and strikeEffectMobile are indexed by
+                            // (int)detonatorType. Their inspector order must follow the
+                            // DetonatorType order listed in the tooltips, or the wrong effect plays
+                            // or the index runs out of range.
                             sound = effectSound[(int)detonatorType];
                         }
                         
                         if (detector)
                         {
-                            detector.SetStrike(strikeEffectPC[(int)detonatorType], prevX, prevY, delayTime, sound);
+                            detector.SetStrike((isSmallScreenDevice ? strikeEffectMobile : strikeEffectPC)[(int)detonatorType], prevX, prevY, delayTime, sound);
                             
                         }
                         if (hitted && hitted.GetBoardPieceType() == BoardPieceType.Gate)
                         {
-                            hitted.SetStrike(strikeEffectPC[(int)detonatorType], prevX, prevY, delayTime, sound);
+                            hitted.SetStrike((isSmallScreenDevice ? strikeEffectMobile : strikeEffectPC)[(int)detonatorType], prevX, prevY, delayTime, sound);
                         }
 
                         // The next strike in an arrow line starts from this field, so effects

@@ -8,7 +8,7 @@ public class HideOnPlatformScript:MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		// Only the PC value hides the object; any other value leaves it active.
-		gameObject.SetActive(!(hideOn == HideOn.PC));
+		// The object hides on the platform its value names: PC on a PC, Mobile on a phone or tablet.
+		gameObject.SetActive(!(hideOn == (Application.isMobilePlatform ? HideOn.Mobile : HideOn.PC)));
 	}
 }

@@ -4,14 +4,13 @@ public class LanguagePanelScript:MonoBehaviour
 {
 	public LocalizationManager localizationManager;
 	public LanguageButton[] languageButtons;
-	private int selectedLanguage = 0;
+	private int selectedLanguage = -1;
 
 	public void Start()
 	{
 		string selectedLanguageCode = localizationManager.GetSelectedLanguageCode();
 
-		// If no code matches, index 0 stays the remembered selection while no button is shown as
-		// selected.
+		// If no code matches, no button is remembered or shown as selected.
 		for(int i=0;i<languageButtons.Length;i++)
 		{
 			if (languageButtons[i].languageCode == selectedLanguageCode)
@@ -39,7 +38,8 @@ public class LanguagePanelScript:MonoBehaviour
 		// index equal to Length.
 		if (selectedButton != selectedLanguage)
 		{
-			languageButtons[selectedLanguage].SetSelected(false);
+			if (selectedLanguage >= 0)
+				languageButtons[selectedLanguage].SetSelected(false);
 			selectedLanguage = selectedButton;
 			languageButtons[selectedLanguage].SetSelected(true);
 

@@ -48,6 +48,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// Whether this runs on a phone or tablet system.
+		public static bool isMobilePlatform
+		{
+			get { return OperatingSystem.IsAndroid() || OperatingSystem.IsIOS(); }
+		}
+
 		/// Prints the address.
 		public static void OpenURL(string url)
 		{
