@@ -571,7 +571,7 @@ public class ApplicationModel : MonoBehaviour
         }
 
         GameObject loadedBackground = (GameObject)Resources.Load(backgroundFilesPCFileName[currentStage - 1]);
-        currentBackground = (GameObject)Instantiate(loadedBackground, gameBackgroundPosition, Quaternion.identity);
+        currentBackground = Instantiate(loadedBackground, gameBackgroundPosition, Quaternion.identity);
 
         if (gameCamera)
         {
@@ -1726,7 +1726,7 @@ public class ApplicationModel : MonoBehaviour
 		else
 		{
 			GameObject loadedGame = (GameObject)Resources.Load("Game");
-			game = (GameObject)Instantiate(loadedGame, Vector3.zero, Quaternion.identity);
+			game = Instantiate(loadedGame, Vector3.zero, Quaternion.identity);
 			game.SetActive(true);
 			CreateGame();
 		}
@@ -1743,7 +1743,7 @@ public class ApplicationModel : MonoBehaviour
 		else
 		{
 			GameObject loadedMenu = (GameObject)Resources.Load(menuPrefabPCFileName);
-			menuObject = (GameObject)Instantiate(loadedMenu, Vector2.zero, Quaternion.identity);
+			menuObject = Instantiate(loadedMenu, Vector2.zero, Quaternion.identity);
 			menuObject.SetActive(true);
 			CreateMenu();
 		}
@@ -1757,7 +1757,7 @@ public class ApplicationModel : MonoBehaviour
     {
         Debug.Log("Load Intro");
         GameObject loadedIntro = (GameObject)Resources.Load(introPrefabPCFileName);
-        intro = (GameObject)Instantiate(loadedIntro, Vector2.zero, Quaternion.identity);
+        intro = Instantiate(loadedIntro, Vector2.zero, Quaternion.identity);
         intro.GetComponent<IntroOrOutroScript>().StartIntroOrOutro();
 
         //set audio source for intro music
@@ -1778,7 +1778,7 @@ public class ApplicationModel : MonoBehaviour
     {
         Debug.Log("Load Outro");
         GameObject loadedOutro = (GameObject)Resources.Load(outroPrefabPCFileName);
-        outro = (GameObject)Instantiate(loadedOutro, Vector2.zero, Quaternion.identity);
+        outro = Instantiate(loadedOutro, Vector2.zero, Quaternion.identity);
         outro.GetComponent<IntroOrOutroScript>().StartIntroOrOutro();
 
         //set audio source for intro music
@@ -1903,7 +1903,7 @@ public class ApplicationModel : MonoBehaviour
         }
         cursorManager = FindObjectOfType(typeof(CursorManager)) as CursorManager;
         cursorManager.SetCursorOff();
-        Screen.sleepTimeout = -1; //keep curent screen active
+        Screen.sleepTimeout = SleepTimeout.NeverSleep; //keep curent screen active
         gameCanvas.gameObject.SetActive(false);
         menuCanvas.gameObject.SetActive(false);
         
@@ -1939,9 +1939,9 @@ public class ApplicationModel : MonoBehaviour
 
                 // Tutorial lists are plain text, one level name per line. Trimming drops trailing
                 // '\r', and blank lines are skipped.
-                string levelsLevelsFilePath = "tutorial_stage" + (stage + 1);
-                TextAsset xmlDocument = (TextAsset)Resources.Load(levelsLevelsFilePath);
-                String[] levelsNamesArray = xmlDocument.ToString().Split('\n');
+                string tutorialFilePath = "tutorial_stage" + (stage + 1);
+                TextAsset tutorialTextAsset = (TextAsset)Resources.Load(tutorialFilePath);
+                String[] levelsNamesArray = tutorialTextAsset.ToString().Split('\n');
 
                 foreach (string name in levelsNamesArray)
                 {
