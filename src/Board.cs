@@ -372,9 +372,9 @@ public class Board : MonoBehaviour, BoardPieceHolder
 			// for the generator. The level name is read from the very next line, without skipping
 			// blank lines.
 			string line = lines [currentLine++].Trim ();
-			string[] split = line.Split (' ');
+			string[] headerTokens = line.Split (' ');
 			levelName.SetLevelName (lines [currentLine++].Trim (), applicationModel.GetCurrentLevel (), applicationModel.GetTutorialsCount (applicationModel.GetCurrentStage ()));
-			bool generate = split [0] == "GENERATOR";
+			bool generate = headerTokens [0] == "GENERATOR";
 
 			//board's width
 			skipEmptyLines (lines, ref currentLine);
@@ -414,8 +414,8 @@ public class Board : MonoBehaviour, BoardPieceHolder
 			}
 			// These keep the file's width and height for reading the hint table later, which is
 			// still stored in the unturned layout.
-			int storeX = cellsCountX;
-			int storeY = cellsCountY;
+			int fileCellsCountX = cellsCountX;
+			int fileCellsCountY = cellsCountY;
 
 			//correct the type of the board so that the level looks the best on the screen
 			if (!applicationModel.isCurrentStageTutorial) {
@@ -443,7 +443,7 @@ public class Board : MonoBehaviour, BoardPieceHolder
 			// Stages are numbered from 1; each of these lists needs one entry per stage.
 			GameObject emptyFieldFile = emptyFieldFiles [applicationModel.GetCurrentStage () - 1];
 			GameObject blockerFile = blockerFiles [applicationModel.GetCurrentStage () - 1];
-			GameObject minePrefabStage = (GameObject)minePrefab [applicationModel.GetCurrentStage () - 1];
+			GameObject minePrefabStage = minePrefab [applicationModel.GetCurrentStage () - 1];
 
 			//create objects
 			System.Random rnd = new System.Random ();
@@ -502,14 +502,14 @@ public class Board : MonoBehaviour, BoardPieceHolder
 					//create empty fields on the floor layer
 					if (isEmptyField) {
 						GameObject newObject = Instantiate (emptyFieldFile, pos, Quaternion.identity, gameObject.transform) as GameObject;
-						EmptyFieldScript piece2 = newObject.GetComponent<EmptyFieldScript> ();
-						piece2.SetStartingField(IsStartingPoint(i,j));
-						board [BOARD_LAYER_FLOOR] [j] [i] = piece2;
-						piece2.SetPosOnGrid (i, j);
-						piece2.SetParent (this);
-						piece2.ResizeBoxCollider (cellWidth, cellHeight);
-						piece2.SetApplicationModel (applicationModel);
-						boardCellSizes [BOARD_LAYER_FLOOR] [j] [i] = piece2.transform.localScale.x;
+						EmptyFieldScript floorPiece = newObject.GetComponent<EmptyFieldScript> ();
+						floorPiece.SetStartingField(IsStartingPoint(i,j));
+						board [BOARD_LAYER_FLOOR] [j] [i] = floorPiece;
+						floorPiece.SetPosOnGrid (i, j);
+						floorPiece.SetParent (this);
+						floorPiece.ResizeBoxCollider (cellWidth, cellHeight);
+						floorPiece.SetApplicationModel (applicationModel);
+						boardCellSizes [BOARD_LAYER_FLOOR] [j] [i] = floorPiece.transform.localScale.x;
 						boardCellRandoms [BOARD_LAYER_FLOOR] [j] [i] = new Vector3 (( float)rnd.NextDouble(),
 																				   ( float)rnd.NextDouble(),
 							                                                       ( float)rnd.NextDouble());
@@ -529,9 +529,9 @@ public class Board : MonoBehaviour, BoardPieceHolder
 						GateScript gate = (GateScript)middlePiece;
 						gate.SetDirection (piece);
 					} else if (prefab == detonatorPrefab) {
-						DetonatorScript dp = (DetonatorScript)middlePiece;
-						dp.SetDetonatorTypeAndDirection (piece);
-						dp.SetInBoardAtStart (true, i, j, dp.GetDetonatorDirection ());
+						DetonatorScript detonator = (DetonatorScript)middlePiece;
+						detonator.SetDetonatorTypeAndDirection (piece);
+						detonator.SetInBoardAtStart (true, i, j, detonator.GetDetonatorDirection ());
 					}
 				}
 			}
@@ -553,24 +553,24 @@ public class Board : MonoBehaviour, BoardPieceHolder
 					hintTable [j] = new BoardPieceCharSignature[cellsCountX];
 				}
 			} else {
-				hintTable = new BoardPieceCharSignature[storeY][];
+				hintTable = new BoardPieceCharSignature[fileCellsCountY][];
 				skipEmptyLines (lines, ref currentLine);
-				for (int j=0; j<storeY; j++) {
-					hintTable [j] = new BoardPieceCharSignature[storeX];
+				for (int j=0; j<fileCellsCountY; j++) {
+					hintTable [j] = new BoardPieceCharSignature[fileCellsCountX];
 					skipEmptyLines (lines, ref currentLine);
 					string lineOfSignatures = lines [currentLine++].TrimStart ();
-					for (int i=0; i<storeX; i++) {
+					for (int i=0; i<fileCellsCountX; i++) {
 						hintTable [j] [i] = (BoardPieceCharSignature)lineOfSignatures [i];
 					}
 				}
 				//correct the hint orientation
-				if (storeX != cellsCountX) {
-					int storeX2 = storeX;
-					int storeY2 = storeY;
+				if (fileCellsCountX != cellsCountX) {
+					int hintCellsCountX = fileCellsCountX;
+					int hintCellsCountY = fileCellsCountY;
 					// The hint rows were read with the file's original width and height. They are
 					// turned with the same rule as the board so hints line up with the pieces.
 					// Null is passed so the starting points, already turned once, are left alone.
-					CorrectBoardOrientation (ref hintTable, ref storeX2, ref storeY2, null);
+					CorrectBoardOrientation (ref hintTable, ref hintCellsCountX, ref hintCellsCountY, null);
 				}
 			}
 			// SetCamera reads toolbar sizes, so the toolbar is sized first. Its colliders then
@@ -585,19 +585,19 @@ public class Board : MonoBehaviour, BoardPieceHolder
 			storyTextAtEnd = string.Empty;
 			skipEmptyLines (lines, ref currentLine);
 			while (currentLine < lines.Length) {
-				string line2 = lines [currentLine++];
+				string keyValueLine = lines [currentLine++];
 				// Trailing lines are key:value pairs (tutorial, startText, endText). Only the text
 				// between the first and second colon is kept, and unknown keys are ignored.
-				string[] val = line2.Split (':');
-				for (int i = 0; i < val.Length; i++) {
-					val [i] = val [i].Trim ();
+				string[] keyAndValue = keyValueLine.Split (':');
+				for (int i = 0; i < keyAndValue.Length; i++) {
+					keyAndValue [i] = keyAndValue [i].Trim ();
 				}
-				if (val [0] == "tutorial") {
-					tutorialScript = val [1];
-				} else if (val [0] == "startText") {
-					storyTextAtStart = val [1];
-				} else if (val [0] == "endText") {
-					storyTextAtEnd = val [1];
+				if (keyAndValue [0] == "tutorial") {
+					tutorialScript = keyAndValue [1];
+				} else if (keyAndValue [0] == "startText") {
+					storyTextAtStart = keyAndValue [1];
+				} else if (keyAndValue [0] == "endText") {
+					storyTextAtEnd = keyAndValue [1];
 				}
 				skipEmptyLines (lines, ref currentLine);
 			}
@@ -647,7 +647,7 @@ public class Board : MonoBehaviour, BoardPieceHolder
 				// on.
 				BoardGenerator boardGenerator = new BoardGenerator (this, toolbar);
 				try {
-					boardGenerator.GenerateMinesAndStayAlivers (int.Parse (split [1]), int.Parse (split [2]));
+					boardGenerator.GenerateMinesAndStayAlivers (int.Parse (headerTokens [1]), int.Parse (headerTokens [2]));
 				} catch (Exception) {
 					Debug.LogError ("GenerateMinesAndStayAlivers crashed");
 				}
@@ -1072,8 +1072,7 @@ public class Board : MonoBehaviour, BoardPieceHolder
 
 	public void OnKeyCounterEffectHit(){
 		keyCounter.UpdateText ();
-		Animator comp = keyCounter.GetComponent<Animator> ();
-		comp.SetTrigger ("keyAdded");
+		keyCounter.GetComponent<Animator> ().SetTrigger ("keyAdded");
 		applicationModel.PlaySound (keyStrikeSound);
 		ShowFinalSummary ();
 	}
@@ -1172,8 +1171,7 @@ public class Board : MonoBehaviour, BoardPieceHolder
 	private void CreateHint(int x, int y, BoardPieceCharSignature type) {
 		Vector3 pos = GetPiecePosition (cellsCountX, cellsCountY, x, y, 0f);
 		GameObject newObject = Instantiate (detonatorPrefab, pos, detonatorPrefab.transform.rotation, gameObject.transform) as GameObject;
-		BoardPiece piece = newObject.GetComponent<BoardPiece>();
-		DetonatorScript detonator = (DetonatorScript)piece;		
+		DetonatorScript detonator = (DetonatorScript)newObject.GetComponent<BoardPiece>();		
 		detonator.SetDetonatorTypeAndDirection (type);
 		detonator.SetParent (this);
 		detonator.SetHint (true);
@@ -1712,12 +1710,12 @@ public class Board : MonoBehaviour, BoardPieceHolder
 			needToScreenHeight = toolbar.GetHeight ();
 		}
 		//camera size is in vertical dimension
-		float cameraSizeV1 = 0.5f * needToScreenWidth * (mainCamera.GetPixelHeight () / mainCamera.GetPixelWidth ());
-		float cameraSizeV2 = 0.5f * needToScreenHeight;
-		if (cameraSizeV1 > cameraSizeV2) {
-			mainCamera.SetSize (cameraSizeV1);
+		float cameraSizeToFitWidth = 0.5f * needToScreenWidth * (mainCamera.GetPixelHeight () / mainCamera.GetPixelWidth ());
+		float cameraSizeToFitHeight = 0.5f * needToScreenHeight;
+		if (cameraSizeToFitWidth > cameraSizeToFitHeight) {
+			mainCamera.SetSize (cameraSizeToFitWidth);
 		} else {
-			mainCamera.SetSize (cameraSizeV2);
+			mainCamera.SetSize (cameraSizeToFitHeight);
 		}
 		if (mainCamera.GetSize () < minCameraSize / 2f) {
 			mainCamera.SetSize (minCameraSize / 2f);
@@ -1828,10 +1826,10 @@ public class Board : MonoBehaviour, BoardPieceHolder
 	/// keeping their z. Both cells must have floor pieces.
 	/// </summary>
 	public void Replace(int fromX, int fromY, int toX, int toY) {
-		BoardPiece source = (BoardPiece)this.board [BOARD_LAYER_MAIN] [fromY] [fromX];
-		BoardPiece dest = (BoardPiece)this.board [BOARD_LAYER_MAIN] [toY] [toX];
-		BoardPiece sourceFiled = (BoardPiece)this.board [BOARD_LAYER_FLOOR] [fromY] [fromX];
-		BoardPiece destField = (BoardPiece)this.board [BOARD_LAYER_FLOOR] [toY] [toX];
+		BoardPiece source = this.board [BOARD_LAYER_MAIN] [fromY] [fromX];
+		BoardPiece dest = this.board [BOARD_LAYER_MAIN] [toY] [toX];
+		BoardPiece sourceFiled = this.board [BOARD_LAYER_FLOOR] [fromY] [fromX];
+		BoardPiece destField = this.board [BOARD_LAYER_FLOOR] [toY] [toX];
 		Vector3 sourcePosition = sourceFiled.transform.position;
 		Vector3 destPosition = destField.transform.position;
 
@@ -2461,16 +2459,16 @@ public class Board : MonoBehaviour, BoardPieceHolder
 		stageTextTime += Time.deltaTime;
 		if (stageTextTime < stageTextShowingHidingTime) {
 			stageText.gameObject.SetActive (true);
-			float val = stageTextTime / stageTextShowingHidingTime;
-			stageText.color = new Color (1, 1, 1, val);
+			float alpha = stageTextTime / stageTextShowingHidingTime;
+			stageText.color = new Color (1, 1, 1, alpha);
 		} else if (stageTextTime < (stageTextShowingHidingTime + stageTextShowTime)) {
 			stageText.color = new Color (1, 1, 1, 1);
 		} else if (stageTextTime < ((stageTextShowingHidingTime * 2) + stageTextShowTime)) { //zhasinanie v casovom intervale na zhasinanie
 			// Example: showing/hiding time 0.5 and show time 2. The text fades in over 0 to 0.5 s,
 			// stays full until 2.5 s, fades out until 3.0 s, then is hidden; at 2.75 s alpha is
 			// 0.5.
-			float val = 1 - ((stageTextTime - stageTextShowingHidingTime - stageTextShowTime) / stageTextShowingHidingTime);
-			stageText.color = new Color (1, 1, 1, val);
+			float alpha = 1 - ((stageTextTime - stageTextShowingHidingTime - stageTextShowTime) / stageTextShowingHidingTime);
+			stageText.color = new Color (1, 1, 1, alpha);
 		} else {
 			stageText.gameObject.SetActive (false);
 		}
