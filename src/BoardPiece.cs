@@ -225,7 +225,7 @@ public abstract class BoardPiece : MonoBehaviour
             Vector3 pos = (parent as Board).GetPiecePosition(strikeFromX, strikeFromY);
             // Z is forced to 0 so the effect shares the board plane.
             pos.z = 0;
-            var strikeImpact = (GameObject)Object.Instantiate(strikeEffect, pos, Quaternion.identity);
+            var strikeImpact = Object.Instantiate(strikeEffect, pos, Quaternion.identity);
             EffectSettings effectSettings = strikeImpact.GetComponent<EffectSettings>();
             effectSettings.Target = gameObject;
             Renderer[] renderers = strikeImpact.GetComponentsInChildren<Renderer>();

@@ -820,12 +820,12 @@ public class DetonatorScript : BoardPiece
         // 65 to 78 (97 becomes 65, 110 becomes 78). A movable signature resolves only if its
         // shifted value equals one of the Immovable values tested below; anything else leaves type
         // and visual unchanged.
-        if((int)charSignature >= 97 && 
-            (int)charSignature <= 110)
+        if((int)charSignature >= (int)BoardPieceCharSignature.MovableDetonatorMirrorUp && 
+            (int)charSignature <= (int)BoardPieceCharSignature.MovableDetonatorCrossDown)
         {
             movable = true;
             charSignature = (BoardPieceCharSignature)
-                ((int)charSignature - 97 + 65);
+                ((int)charSignature - (int)BoardPieceCharSignature.MovableDetonatorMirrorUp + (int)BoardPieceCharSignature.ImmovableDetonatorMirrorUp);
         }
         if (charSignature == BoardPieceCharSignature.ImmovableDetonatorCross)
         {
@@ -996,11 +996,11 @@ public class DetonatorScript : BoardPiece
         lightened = false;
         timeDelayNeeded = false;
         // Bounds come from layer 0 only, so both layers must have the same size.
-        if (y >= 0 && y < board[0].Length &&
-            x >= 0 && x < board[0][0].Length)
+        if (y >= 0 && y < board[Board.BOARD_LAYER_MAIN].Length &&
+            x >= 0 && x < board[Board.BOARD_LAYER_MAIN][0].Length)
         {
-            BoardPiece detector = board[1][y][x];
-            BoardPiece hitted = board[0][y][x];
+            BoardPiece detector = board[Board.BOARD_LAYER_FLOOR][y][x];
+            BoardPiece hitted = board[Board.BOARD_LAYER_MAIN][y][x];
 
             if (detector || hitted)
             {
@@ -1263,9 +1263,9 @@ public class DetonatorScript : BoardPiece
     {
         cursorManager = FindObjectOfType<CursorManager>();
 
-        GameObject o = Instantiate(keyInfoPrefab, Vector3.zero, Quaternion.identity, transform);
-        o.transform.localPosition = new Vector3(keyInfoOffsetX, keyInfoOffsetY, 0);
-        keyIcon = o.GetComponent<KeyIconScript>();
+        GameObject keyInfoObject = Instantiate(keyInfoPrefab, Vector3.zero, Quaternion.identity, transform);
+        keyInfoObject.transform.localPosition = new Vector3(keyInfoOffsetX, keyInfoOffsetY, 0);
+        keyIcon = keyInfoObject.GetComponent<KeyIconScript>();
         keyIcon.Init(-1);
         keyIcon.SetVisible(false);
     }
@@ -1319,7 +1319,7 @@ public class DetonatorScript : BoardPiece
             // Scale oscillates between 1 and 1 + blinkingScale with a period of blinkingTime
             // seconds; z is left unscaled. With blinkingScale 0.2 it pulses from 1.0 to 1.2.
             // blinkingTime must be above zero.
-            float scale = 1f + ((float)Mathf.Sin(blinkTime / blinkingTime * 2 * Mathf.PI) * 0.5f + 0.5f) * blinkingScale;
+            float scale = 1f + (Mathf.Sin(blinkTime / blinkingTime * 2 * Mathf.PI) * 0.5f + 0.5f) * blinkingScale;
             currentActiveObject.transform.localScale = new Vector3(scale * originalScale.x, scale * originalScale.y, originalScale.z);
         }
         if (displayRotatorsTimeLeft > 0)
@@ -1355,7 +1355,7 @@ public class DetonatorScript : BoardPiece
 
                 // Alpha starts at 0 and reaches 1 at each half cycle, for example at 0.5 s, 1.5 s
                 // and 2.5 s in the 3-blink case.
-                float a = (float)-Mathf.Cos(time * 2 * Mathf.PI) * 0.5f + 0.5f;
+                float a = -Mathf.Cos(time * 2 * Mathf.PI) * 0.5f + 0.5f;
                 SetColorOfCurrentObject(new Color(1f, 1f, 1f, a));
             }
         }
@@ -1532,17 +1532,17 @@ public class DetonatorScript : BoardPiece
         // A release elsewhere after a press is ignored.
         if(!isDragging)
         {
-            bool detonator = false;
+            bool hitThisPiece = false;
             foreach (RaycastHit hit in hits)
             {
                 BoardPiece piece = hit.collider.gameObject.GetComponent<BoardPiece>();
                 if (piece == this)
                 {
-                    detonator = true;
+                    hitThisPiece = true;
                     break;
                 }
             }
-            if (!detonator)
+            if (!hitThisPiece)
             {
                 return;
             }
