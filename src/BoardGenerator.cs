@@ -25,7 +25,7 @@ class BoardGenerator {
     internal void ResetBoard() {
         for (int r = 0; r < cellsCountY; r++) {
             for (int c = 0; c < cellsCountX; c++) {
-                BoardPiece piece = board.board[0][r][c];
+                BoardPiece piece = board.board[Board.BOARD_LAYER_MAIN][r][c];
                 if (piece != null && piece.GetBoardPieceType() == BoardPieceType.Detonator) {
                     DetonatorScript detonator = (DetonatorScript)piece;
                     board.SetBoard(c, r, null);
@@ -67,8 +67,8 @@ class BoardGenerator {
         List<Vector2> emptyFieldList = new List<Vector2>();
         for(int r=0; r<cellsCountY; r++) {
             for(int c=0; c<cellsCountX; c++) {
-                BoardPiece detonator = board.board[0][r][c];
-                BoardPiece emptyField = board.board[1][r][c];
+                BoardPiece detonator = board.board[Board.BOARD_LAYER_MAIN][r][c];
+                BoardPiece emptyField = board.board[Board.BOARD_LAYER_FLOOR][r][c];
 
                 if (emptyField && !detonator) {
                     if (emptyField.GetBoardPieceType() == BoardPieceType.EmptyField) {
@@ -192,7 +192,7 @@ class BoardGenerator {
             {
                 for (int c = 0; c < cellsCountX; c++)
                 {
-                    BoardPiece piece = board.board[0][r][c];
+                    BoardPiece piece = board.board[Board.BOARD_LAYER_MAIN][r][c];
                     if (piece && piece.GetBoardPieceType() == BoardPieceType.Detonator)
                     {
                         DetonatorScript detonator = (DetonatorScript)piece;

@@ -61,7 +61,7 @@ public class UndoManager
 		} else if (move.moveType == BoardMove.BoardMoveType.MOVE_BOARD_TO_TOOLBAR) {
 			DetonatorScript detonator = toolbar.RetrieveDetonator ((int)move.toSlot, false);
 
-			BoardPiece piece = board.GetBoardPiece (1, move.fromX, move.fromY);
+			BoardPiece piece = board.GetBoardPiece (Board.BOARD_LAYER_FLOOR, move.fromX, move.fromY);
 			board.EmptyFieldClicked ((EmptyFieldScript)piece, detonator);
 			// Only arrow types carry a facing to restore.
 			if (detonator.GetDetonatorType () == DetonatorType.ArrowDetonator ||
@@ -73,7 +73,7 @@ public class UndoManager
 			DetonatorScript detonatorBoard = board.RetrieveDetonator (move.toX, move.toY);
 			DetonatorScript detonatorToolbar = toolbar.RetrieveDetonator ((int)move.toSlot, false);
 
-			BoardPiece piece = board.GetBoardPiece (1, move.toX, move.toY);
+			BoardPiece piece = board.GetBoardPiece (Board.BOARD_LAYER_FLOOR, move.toX, move.toY);
 
 			// The board piece returns to the toolbar before the toolbar piece takes its field.
 			toolbar.AddDetonator (detonatorBoard, false, false);
@@ -88,7 +88,7 @@ public class UndoManager
 			board.Replace (move.fromX, move.fromY, move.toX, move.toY);
 			board.UpdateLights (false, false);
 		} else if (move.moveType == BoardMove.BoardMoveType.MOVE_ROTATE) {
-			DetonatorScript detonatorScript = (DetonatorScript)board.GetBoardPiece (0, move.fromX, move.fromY);
+			DetonatorScript detonatorScript = (DetonatorScript)board.GetBoardPiece (Board.BOARD_LAYER_MAIN, move.fromX, move.fromY);
 			if (detonatorScript.GetDetonatorType () == DetonatorType.ArrowDetonator ||
 			    detonatorScript.GetDetonatorType () == DetonatorType.MirrorArrowDetonator) {
 				detonatorScript.SetDirection (move.fromDirection);
