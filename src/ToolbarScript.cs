@@ -451,20 +451,20 @@ public class ToolbarScript : MonoBehaviour, BoardPieceHolder
 						slotPositions[i] = pos;
 				        // The slot prefab holds one ToolbarSlot per type. Only the one matching
 				        // this type stays active and is kept.
-				        ToolbarSlot[] s = slot.GetComponentsInChildren<ToolbarSlot>();
-				        for (int j = 0; j < s.Length; j++)
+				        ToolbarSlot[] slotCandidates = slot.GetComponentsInChildren<ToolbarSlot>();
+				        for (int j = 0; j < slotCandidates.Length; j++)
 				        {
-					        ToolbarSlot ss = s[j];
-					        ss.SetParent(this);
+					        ToolbarSlot slotCandidate = slotCandidates[j];
+					        slotCandidate.SetParent(this);
 
-					        if (ss.GetSlotType() == (DetonatorType)i)
+					        if (slotCandidate.GetSlotType() == (DetonatorType)i)
 					        {
-						        ss.gameObject.SetActive(true);
-								slotScripts[i] = ss;
+						        slotCandidate.gameObject.SetActive(true);
+								slotScripts[i] = slotCandidate;
 					        }
 					        else
 					        {
-						        ss.gameObject.SetActive(false);
+						        slotCandidate.gameObject.SetActive(false);
 					        }
 				        }
 
@@ -483,25 +483,25 @@ public class ToolbarScript : MonoBehaviour, BoardPieceHolder
 
 						for (int n = 0; n < detonatorsCount[i]; n++)
 						{
-							GameObject detonator3 = Instantiate(detonatorPrefab, pos, Quaternion.identity, gameObject.transform);
+							GameObject detonator = Instantiate(detonatorPrefab, pos, Quaternion.identity, gameObject.transform);
 
-							DetonatorScript detonatorScript3 = (DetonatorScript)detonator3.GetComponent<DetonatorScript>();
-							detonatorScript3.SetParent(this);
-							detonatorScript3.SetInBoardAtStart(false, -1, -1, Directions.Undefined);
-							detonatorScript3.SetApplicationModel(applicationModel);
+							DetonatorScript detonatorScript = detonator.GetComponent<DetonatorScript>();
+							detonatorScript.SetParent(this);
+							detonatorScript.SetInBoardAtStart(false, -1, -1, Directions.Undefined);
+							detonatorScript.SetApplicationModel(applicationModel);
 							// Only the last piece created is the stack's top, and only it stays
 							// visible.
-							detonatorScript3.SetToolbarActive(n == detonatorsCount[i] - 1);
-							// Types 3 and 7 start pointing up; all others start with no direction.
-							if (i == 3 || i == 7)
-								detonatorScript3.SetDetonatorTypeAndDirection((DetonatorType)i, Directions.Up, true);
+							detonatorScript.SetToolbarActive(n == detonatorsCount[i] - 1);
+							// The two arrow types start pointing up; all others start with no direction.
+							if (i == (int)DetonatorType.ArrowDetonator || i == (int)DetonatorType.MirrorArrowDetonator)
+								detonatorScript.SetDetonatorTypeAndDirection((DetonatorType)i, Directions.Up, true);
 							else
-								detonatorScript3.SetDetonatorTypeAndDirection((DetonatorType)i, Directions.Undefined, true);
+								detonatorScript.SetDetonatorTypeAndDirection((DetonatorType)i, Directions.Undefined, true);
 
 
-							detonators[i].Add(detonatorScript3);
+							detonators[i].Add(detonatorScript);
 							if (n < detonatorsCount[i] - 1)
-								detonatorScript3.GoToState(DetonatorScript.AnimState.INVICIBLE);
+								detonatorScript.GoToState(DetonatorScript.AnimState.INVICIBLE);
 						}
 						detonatorRandoms[i] = new Vector3((float)r.NextDouble(), (float)r.NextDouble(), (float)r.NextDouble());
 						counterRandoms[i] = new Vector3((float)r.NextDouble(), (float)r.NextDouble(), (float)r.NextDouble());			
@@ -515,9 +515,9 @@ public class ToolbarScript : MonoBehaviour, BoardPieceHolder
 		// check guards both indexes.
 		if (useBackground && lastSlot >= 0)
 		{
-				Vector3 slot11Pos = slotPositions[firstSlot];
-				Vector3 slot23Pos = slotPositions[lastSlot];
-				Vector3 slot11Size = slotScripts[firstSlot].GetSize();
+				Vector3 firstSlotPos = slotPositions[firstSlot];
+				Vector3 lastSlotPos = slotPositions[lastSlot];
+				Vector3 firstSlotSize = slotScripts[firstSlot].GetSize();
 
 				backgroundTop.gameObject.SetActive(true);
 				backgroundBottom.gameObject.SetActive(true);
@@ -526,8 +526,8 @@ public class ToolbarScript : MonoBehaviour, BoardPieceHolder
 
 				if (isVertical)
 				{
-					float allSlotsWidth = slot11Size.x + backgroundSideMargin * 2;
-					float allSlotsHeight = Mathf.Abs(slot23Pos.y - slot11Pos.y) + slot11Size.y;
+					float allSlotsWidth = firstSlotSize.x + backgroundSideMargin * 2;
+					float allSlotsHeight = Mathf.Abs(lastSlotPos.y - firstSlotPos.y) + firstSlotSize.y;
 
 
 					background.size = new Vector2(allSlotsWidth, allSlotsHeight);
@@ -535,14 +535,14 @@ public class ToolbarScript : MonoBehaviour, BoardPieceHolder
 					// drawn 120 wide becomes 30 high.
 					backgroundTop.size = new Vector2(allSlotsWidth, allSlotsWidth * bgTopSize.y / bgTopSize.x);
 					backgroundBottom.size = new Vector2(allSlotsWidth, allSlotsWidth * bgTopSize.y / bgTopSize.x);
-					backgroundTop.transform.position = new Vector3(slot23Pos.x, slot23Pos.y + slot11Size.y / 2 + backgroundTop.size.y / 2, slot23Pos.z);
-					backgroundBottom.transform.position = new Vector3(slot11Pos.x, slot11Pos.y - slot11Size.y / 2 - backgroundTop.size.y / 2, slot11Pos.z);
+					backgroundTop.transform.position = new Vector3(lastSlotPos.x, lastSlotPos.y + firstSlotSize.y / 2 + backgroundTop.size.y / 2, lastSlotPos.z);
+					backgroundBottom.transform.position = new Vector3(firstSlotPos.x, firstSlotPos.y - firstSlotSize.y / 2 - backgroundTop.size.y / 2, firstSlotPos.z);
 
 				}
 				else
 				{
-					float allSlotsWidth = Mathf.Abs(slot23Pos.x - slot11Pos.x) + slot11Size.x;
-					float allSlotsHeight = slot11Size.y + backgroundSideMargin * 2;
+					float allSlotsWidth = Mathf.Abs(lastSlotPos.x - firstSlotPos.x) + firstSlotSize.x;
+					float allSlotsHeight = firstSlotSize.y + backgroundSideMargin * 2;
 
 
 					// The horizontal background is sized as if vertical (width and height swapped)
@@ -550,8 +550,8 @@ public class ToolbarScript : MonoBehaviour, BoardPieceHolder
 					background.size = new Vector2(allSlotsHeight, allSlotsWidth);
 					backgroundTop.size = new Vector2(allSlotsHeight, allSlotsHeight * bgTopSize.y / bgTopSize.x);
 					backgroundBottom.size = new Vector2(allSlotsHeight, allSlotsHeight * bgTopSize.y / bgTopSize.x);
-					backgroundTop.transform.position = new Vector3(slot23Pos.x + slot11Size.x / 2 + backgroundTop.size.y / 2, slot23Pos.y, slot23Pos.z);
-					backgroundBottom.transform.position = new Vector3(slot11Pos.x - slot11Size.x / 2 - backgroundTop.size.y / 2, slot11Pos.y, slot11Pos.z);
+					backgroundTop.transform.position = new Vector3(lastSlotPos.x + firstSlotSize.x / 2 + backgroundTop.size.y / 2, lastSlotPos.y, lastSlotPos.z);
+					backgroundBottom.transform.position = new Vector3(firstSlotPos.x - firstSlotSize.x / 2 - backgroundTop.size.y / 2, firstSlotPos.y, firstSlotPos.z);
 
 					// Rotate adds to the current rotation, so a repeated Init would turn the
 					// sprites again without this flag.
