@@ -10,14 +10,14 @@ public class HintButton : MonoBehaviour
     public int textAlphaOnDisabled = 77;
     private bool enable;
 
-    public void SetHintValue(float f)
+    public void SetHintValue(float value)
     {
         // The fill always follows the value, even while the button is disabled.
-        image.fillAmount = f;
+        image.fillAmount = value;
         // Clickability follows the fill only after SetEnable(true); a full fill (1 or more) makes
         // the button clickable.
         if (enable)
-            button.enabled = f >= 1 ? true : false;
+            button.enabled = value >= 1 ? true : false;
     }
 
     public void ScaleHint(float scale)

@@ -37,8 +37,8 @@ public class IntroOutroCamera:MonoBehaviour
 		// Progress is 0 to 1 over cameraFadeAnimationTime, which must be above zero.
 		if (currentState == CameraState.StateFadeIn || currentState == CameraState.StateFadeOut)
 		{
-			float param = animTime/cameraFadeAnimationTime;
-			if(param >= 1)
+			float progress = animTime/cameraFadeAnimationTime;
+			if(progress >= 1)
 			{
 				if(currentState == CameraState.StateFadeOut)
 				{

@@ -9,15 +9,15 @@ public class Localization:MonoBehaviour
 {
 	public string key;
 	public string [] values = null;
-	private Text text1;
-	private TextMesh text2;
-	private MachineWriter text3;
+	private Text uiText;
+	private TextMesh textMesh;
+	private MachineWriter machineWriter;
 
 	public void Awake()
 	{
-		text1 = GetComponent<Text>();
-		text2 = GetComponent<TextMesh>();
-		text3 = GetComponent<MachineWriter>();
+		uiText = GetComponent<Text>();
+		textMesh = GetComponent<TextMesh>();
+		machineWriter = GetComponent<MachineWriter>();
 	}
 
 	private void Start()
@@ -68,17 +68,17 @@ public class Localization:MonoBehaviour
 		}
 
 		// Priority when several exist: MachineWriter, then TextMesh, then Text.
-		if (text3)
+		if (machineWriter)
 		{
-			text3.SetText(text);
+			machineWriter.SetText(text);
 		}
-		else if (text2)
+		else if (textMesh)
 		{
-			text2.text = text;
+			textMesh.text = text;
 		} 
-		else if (text1)
+		else if (uiText)
 		{
-			text1.text = text;
+			uiText.text = text;
 		}
 	}
 }

@@ -61,9 +61,9 @@ public class MenuCamera : MonoBehaviour {
         renderingToTexture = true;
         // The aspect is saved and re-applied after assigning targetTexture, so the projection
         // keeps the screen's aspect rather than the texture's.
-        float tmp = camera.aspect;
+        float savedAspect = camera.aspect;
         camera.targetTexture = renderTexture;       
-        camera.aspect = tmp;
+        camera.aspect = savedAspect;
         
 
     }

@@ -21,7 +21,6 @@ public class Voice:MonoBehaviour
 		{
 			applicationModel = FindObjectOfType<ApplicationModel>();
 		}
-		AudioClip audioClip = LanguageManager.Instance.GetAudioClip(textKey);
-		applicationModel.PlayVoice(audioClip);
+		applicationModel.PlayVoice(LanguageManager.Instance.GetAudioClip(textKey));
 	}
 }
