@@ -97,10 +97,6 @@ public class PlayTests : IDisposable
 		TestGame.Run("frames 30");
 	}
 
-	// ---------------------------------------------------------------------------------------------
-	// the jobs
-	// ---------------------------------------------------------------------------------------------
-
 	[Fact]
 	public void LoadingTurnsATallLevelToTheWideScreenAndBuildsIt()
 	{
